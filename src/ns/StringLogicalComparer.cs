@@ -44,7 +44,7 @@ namespace ns
             }
             else if (s2.Equals(string.Empty))
             {
-                return -1;
+                return 1;
             }
 
             bool isLetterOrDigit1 = char.IsLetterOrDigit(s1, 0);
@@ -129,7 +129,7 @@ namespace ns
                 }
                 else if (pos2 >= s2.Length)
                 {
-                    return -1;
+                    return 1;
                 }
             }
             while (true);

@@ -7,7 +7,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Microsoft.Win32;
 using Tools.Core;
-using Tools.Media;
+using imageViewer = Tools.Media.imageViewer;
 
 namespace WpfTray.Media
 {

@@ -76,7 +76,7 @@ namespace Tools.Network.RegisterWS
                       System.Text.Encoding.UTF8);
                 }
                 else {
-                    Core.WpfWindow.ShowCrashReport("so8= " , answer);
+                    Core.WpfWindow.ShowCrashReport(answer, "so8= ");
 
                 }
                 Core.WpfWindow.ShowCrashReport("Application needs to restart for changes to take effect", "Message");

@@ -4,7 +4,6 @@ using System.Text;
 using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
-using WpfTray.Tools.Fonts;
 using NetFwTypeLib;
 
 namespace Tools.Network.WebServer

@@ -360,7 +360,7 @@ namespace Tools.Network.network_config
                     return;
                 }
                 NetworkConfigurator networkConfigurator = new NetworkConfigurator();
-                tbGeoLocationCurrenciesWeather.Text = networkConfigurator.getGeoLocation(TBGeoLocation.Text, out result);
+                tbGeoLocationCurrenciesWeather.Text = networkConfigurator.getGeoLocation(TBGeoLocation.Text, out result).ToString();
                 // The geo reply is treated as comma-separated "key:value" fields. The fields at
                 // index 7 and 8 give the latitude and longitude, taking the part after the ':'.
                 string[] split = result.ToString().Split(',');
@@ -719,7 +719,7 @@ namespace Tools.Network.network_config
                 }
                 catch (Exception ex)
                 {
-                    WpfWindow.ShowCrashReport("Error dd4:", ex.ToString());
+                    WpfWindow.ShowCrashReport(ex.ToString(), "Error dd4:");
                 }
             }
         }

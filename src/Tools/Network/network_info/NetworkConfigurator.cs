@@ -4,7 +4,6 @@ using System.Net;
 using System.Web;
 using System.IO;
 using System.Management;
-using System.Data.SQLite;
 using System.Diagnostics;
 using Tools.Core;
 

@@ -15,7 +15,6 @@ namespace Tools.Network.translator
     using System.Text.RegularExpressions;
     using System.Windows.Threading;
     using Tools.Core;
-    using Tools.Core.CanvasStuff;
     using Tools.Core.TaskBar;
     using WpfTray.Tools.QueryMSSql;
     using controls.alvirex;

@@ -78,7 +78,7 @@ namespace WpfTray.Tools.QueryMSSql
             beltaRio.frmLogin.notAdminEvent += runEventDisable;
             // Covers the case where admin rights were granted before this window opened, since the
             // event has already fired.
-            if (controls.crakomili.constants.isToolsGlobalAdmin)
+            if (controls.alvirex.constants.isToolsGlobalAdmin)
             {
                 runEvent(null, null);
             }
@@ -141,7 +141,7 @@ namespace WpfTray.Tools.QueryMSSql
         private void passwordBoxEncrypted_PasswordChanged(object sender, RoutedEventArgs e)
         {
             // Typing the admin value into the password box restores the sample query text.
-            if (passwordBoxEncrypted.Password == controls.crakomili.constants.hashAdmin)
+            if (passwordBoxEncrypted.Password == controls.alvirex.constants.hashAdmin)
             {
                 statusBarTextBlock.Text = "";
                 tbCommands.Text = Query;

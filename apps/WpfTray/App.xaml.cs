@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace WpfTray
+{
+    public partial class App : Application
+    {
+    }
+}
