@@ -52,7 +52,7 @@ namespace beltaRio
         {
             try
             {
-               
+                this.Title += CheckLicense();
 
                 gridMain.Visibility = System.Windows.Visibility.Visible;
 

@@ -20,6 +20,17 @@ namespace Tools.Core.TaskBar
             }
         }
 
+        /// <summary>
+        /// Opens the login window for the tools' admin: it logs in when nobody is admin, and logs
+        /// out otherwise.
+        /// </summary>
+        public static void runToolsAdminLogin()
+        {
+            var login = new beltaRio.frmLogin { isToolsApplet = true };
+            login.btnGo.Content = controls.alvirex.constants.isToolsGlobalAdmin ? "Admin Logout" : "Admin Login";
+            login.ShowDialog();
+        }
+
         public static bool InsertWhatsapp(string phone, string name, string message, string connString)
         {
             return ExecuteInsert(

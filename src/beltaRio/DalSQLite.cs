@@ -1,0 +1,156 @@
+using System;
+using System.Data;
+using System.Windows.Controls;
+using Microsoft.Data.Sqlite;
+
+namespace BeltaRio
+{
+    /// <summary>
+    /// Data access for the contacts book and the records archive: one SQLite file encrypted with
+    /// the given key (SQLite3 Multiple Ciphers). The tables are created when missing.
+    /// </summary>
+    public class DalSQLite
+    {
+        static DalSQLite()
+        {
+            SQLitePCL.Batteries_V2.Init();
+        }
+
+        readonly string connectionString;
+
+        public DalSQLite(string dbPath, string password)
+        {
+            connectionString = new SqliteConnectionStringBuilder
+            {
+                DataSource = dbPath,
+                Password = password
+            }.ToString();
+
+            fnExecuteNonQuerySqLite(
+                "CREATE TABLE IF NOT EXISTS Contacts (FirstName TEXT, LastName TEXT, WorkPhone TEXT, MobilePhone TEXT, " +
+                "Email TEXT, HomePhone TEXT, Address TEXT, City TEXT, More TEXT, Fax TEXT, Details2 TEXT, Debt TEXT, " +
+                "Details TEXT, GroupName TEXT, owner TEXT, CreationDate TEXT, UpdateDate TEXT, personId TEXT PRIMARY KEY);" +
+                "CREATE TABLE IF NOT EXISTS groups (GroupName TEXT, CreationDate TEXT, owner TEXT);" +
+                "CREATE TABLE IF NOT EXISTS T_admin (userName TEXT PRIMARY KEY, password TEXT, name TEXT, email TEXT);");
+        }
+
+        SqliteConnection Open()
+        {
+            var connection = new SqliteConnection(connectionString);
+            connection.Open();
+            return connection;
+        }
+
+        SqliteCommand Command(SqliteConnection connection, string sql, params object[] values)
+        {
+            SqliteCommand command = connection.CreateCommand();
+            command.CommandText = sql;
+            for (int i = 0; i < values.Length; i++)
+                command.Parameters.AddWithValue("@p" + i, values[i] ?? DBNull.Value);
+            return command;
+        }
+
+        int ExecuteNonQuery(string sql, params object[] values)
+        {
+            using (SqliteConnection connection = Open())
+            using (SqliteCommand command = Command(connection, sql, values))
+                return command.ExecuteNonQuery();
+        }
+
+        DataTable Fill(string sql, params object[] values)
+        {
+            using (SqliteConnection connection = Open())
+            using (SqliteCommand command = Command(connection, sql, values))
+            using (SqliteDataReader reader = command.ExecuteReader())
+            {
+                var table = new DataTable();
+                table.Load(reader);
+                return table;
+            }
+        }
+
+        public void fnExecuteNonQuerySqLite(string sql)
+        {
+            ExecuteNonQuery(sql);
+        }
+
+        /// <summary>The first column of the first row as text, "" when there is none.</summary>
+        public string fnExecuteScalarSqLite(string sql)
+        {
+            using (SqliteConnection connection = Open())
+            using (SqliteCommand command = Command(connection, sql))
+                return Convert.ToString(command.ExecuteScalar());
+        }
+
+        public DataSet fillDataSet(string sql)
+        {
+            var dataSet = new DataSet();
+            dataSet.Tables.Add(Fill(sql));
+            return dataSet;
+        }
+
+        /// <summary>Contacts whose names, phones, e-mail, city or group contain search; "" lists all.</summary>
+        public DataTable refreshListContacts(string search)
+        {
+            return Fill("SELECT FirstName, LastName, WorkPhone, MobilePhone, Email, HomePhone, Address, City, More, " +
+                "Fax, Details2, Debt, Details, GroupName, owner, CreationDate, UpdateDate, personId FROM Contacts " +
+                "WHERE @p0 = '' OR FirstName LIKE @p1 OR LastName LIKE @p1 OR WorkPhone LIKE @p1 OR MobilePhone LIKE @p1 " +
+                "OR HomePhone LIKE @p1 OR Email LIKE @p1 OR City LIKE @p1 OR GroupName LIKE @p1 OR Details LIKE @p1 " +
+                "ORDER BY FirstName, LastName", search ?? "", "%" + search + "%");
+        }
+
+        /// <summary>Adds a contact under a new personId, or updates the one with personId.</summary>
+        public void insertUpdateContact(bool isUpdate, string lastName, string firstName, string workPhone,
+            string mobilePhone, string homePhone, string email, string address, string city, string more,
+            string fax, string details2, string debt, string details, string groupName, string owner,
+            string date, string personId)
+        {
+            if (isUpdate)
+                ExecuteNonQuery("UPDATE Contacts SET LastName=@p0, FirstName=@p1, WorkPhone=@p2, MobilePhone=@p3, " +
+                    "HomePhone=@p4, Email=@p5, Address=@p6, City=@p7, More=@p8, Fax=@p9, Details2=@p10, Debt=@p11, " +
+                    "Details=@p12, GroupName=@p13, owner=@p14, UpdateDate=@p15 WHERE personId=@p16",
+                    lastName, firstName, workPhone, mobilePhone, homePhone, email, address, city, more, fax,
+                    details2, debt, details, groupName, owner, date, personId);
+            else
+                ExecuteNonQuery("INSERT INTO Contacts (LastName, FirstName, WorkPhone, MobilePhone, HomePhone, Email, " +
+                    "Address, City, More, Fax, Details2, Debt, Details, GroupName, owner, CreationDate, UpdateDate, " +
+                    "personId) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11, @p12, @p13, " +
+                    "@p14, @p15, @p15, @p16)",
+                    lastName, firstName, workPhone, mobilePhone, homePhone, email, address, city, more, fax,
+                    details2, debt, details, groupName, owner, date, Guid.NewGuid().ToString("N"));
+        }
+
+        public void fillComboBoxWithGroups(ComboBox comboBox)
+        {
+            comboBox.Items.Clear();
+            foreach (DataRow row in Fill("SELECT GroupName FROM groups ORDER BY GroupName").Rows)
+                comboBox.Items.Add(Convert.ToString(row[0]));
+        }
+
+        public bool insertLoginCredentials(string userName, string password, string name, string email)
+        {
+            return ExecuteNonQuery("INSERT INTO T_admin (userName, password, name, email) VALUES (@p0, @p1, @p2, @p3)",
+                userName, password, name, email) == 1;
+        }
+
+        /// <summary>The named column of the user's row, or null when there is no such user.</summary>
+        public string SelectFieldFromT_admin(string userName, string column)
+        {
+            DataTable table = Fill("SELECT \"" + column.Replace("\"", "\"\"") + "\" FROM T_admin WHERE userName = @p0", userName);
+            return table.Rows.Count == 0 ? null : Convert.ToString(table.Rows[0][0]);
+        }
+
+        public bool updateLoginCredentials(string userName, string newPassword)
+        {
+            return ExecuteNonQuery("UPDATE T_admin SET password = @p0 WHERE userName = @p1", newPassword, userName) > 0;
+        }
+
+        /// <summary>The first user's name, "" when there is none.</summary>
+        public string getUserName()
+        {
+            using (SqliteConnection connection = Open())
+            using (SqliteCommand command = Command(connection, "SELECT userName FROM T_admin ORDER BY rowid LIMIT 1"))
+                return Convert.ToString(command.ExecuteScalar());
+        }
+    }
+}
