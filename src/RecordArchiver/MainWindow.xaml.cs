@@ -28,7 +28,7 @@ public partial class MainWindow : Window
         /// Key handed to every DalSQLite connection and to the login and credential forms. The
         /// admin database and the records database are both opened with it.
         /// </summary>
-        const string pass = "abanicoV";
+        internal const string pass = "abanicoV";
 
         [DllImport("winmm.dll", EntryPoint = "mciSendStringA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
         private static extern int mciSendString(
@@ -197,6 +197,7 @@ public partial class MainWindow : Window
             {
                 changeCred.txtUserName.IsEnabled = false; 
                 changeCred.txtUserName.Text = userName;
+                changeCred.userName = userName;
             }
             changeCred.pass = pass;
             changeCred.dbPath = DBadminPath;

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.IO;
 using System.Windows.Controls;
 using Microsoft.Data.Sqlite;
 
@@ -31,7 +32,10 @@ namespace BeltaRio
                 "Email TEXT, HomePhone TEXT, Address TEXT, City TEXT, More TEXT, Fax TEXT, Details2 TEXT, Debt TEXT, " +
                 "Details TEXT, GroupName TEXT, owner TEXT, CreationDate TEXT, UpdateDate TEXT, personId TEXT PRIMARY KEY);" +
                 "CREATE TABLE IF NOT EXISTS groups (GroupName TEXT, CreationDate TEXT, owner TEXT);" +
-                "CREATE TABLE IF NOT EXISTS T_admin (userName TEXT PRIMARY KEY, password TEXT, name TEXT, email TEXT);");
+                "CREATE TABLE IF NOT EXISTS T_admin (userName TEXT PRIMARY KEY, password TEXT, name TEXT, email TEXT);" +
+                "CREATE TABLE IF NOT EXISTS records (id INTEGER PRIMARY KEY AUTOINCREMENT, callWith TEXT, details TEXT, " +
+                "reference TEXT, dateRecorded TEXT, phoneNumber TEXT, recordLength INTEGER, isActive TEXT, " +
+                "category INTEGER, priority INTEGER, status INTEGER, randomFileName TEXT, record BLOB);");
         }
 
         SqliteConnection Open()
@@ -118,6 +122,44 @@ namespace BeltaRio
                     "@p14, @p15, @p15, @p16)",
                     lastName, firstName, workPhone, mobilePhone, homePhone, email, address, city, more, fax,
                     details2, debt, details, groupName, owner, date, Guid.NewGuid().ToString("N"));
+        }
+
+        /// <summary>
+        /// Recordings whose caller, details, reference or phone contain text ("" for all), newest
+        /// first; whereSuffix is the " and ..." clause frmSearch builds, appended as given.
+        /// </summary>
+        public DataTable refreshListRecords(string text, string whereSuffix)
+        {
+            return Fill("SELECT id, callWith, details, reference, dateRecorded, phoneNumber, recordLength, isActive, " +
+                "category, priority, status, randomFileName FROM records WHERE (@p0 = '' OR callWith LIKE @p1 " +
+                "OR details LIKE @p1 OR reference LIKE @p1 OR phoneNumber LIKE @p1)" + whereSuffix +
+                " ORDER BY dateRecorded DESC, id DESC", text ?? "", "%" + text + "%");
+        }
+
+        /// <summary>Stores a recording with its sound file, stamped with the current time.</summary>
+        public void InsertRecordBlob(string callWith, string details, string reference, string phoneNumber,
+            byte[] record, int recordLength, string isActive, int category, int priority, int status,
+            string randomFileName)
+        {
+            ExecuteNonQuery("INSERT INTO records (callWith, details, reference, phoneNumber, record, recordLength, " +
+                "isActive, category, priority, status, randomFileName, dateRecorded) VALUES (@p0, @p1, @p2, @p3, " +
+                "@p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11)",
+                callWith, details, reference, phoneNumber, record, recordLength, isActive, category, priority,
+                status, randomFileName, DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss"));
+        }
+
+        /// <summary>Writes the sound file of recording id to path.</summary>
+        public void getBlobRecordAndSaveIt(string id, string path)
+        {
+            using (SqliteConnection connection = Open())
+            using (SqliteCommand command = Command(connection, "SELECT record FROM records WHERE id = @p0", id))
+                File.WriteAllBytes(path, (byte[])command.ExecuteScalar());
+        }
+
+        public void updateRecordDetails(string id, string details, string phoneNumber, string callWith, string reference)
+        {
+            ExecuteNonQuery("UPDATE records SET details = @p0, phoneNumber = @p1, callWith = @p2, reference = @p3 " +
+                "WHERE id = @p4", details, phoneNumber, callWith, reference, id);
         }
 
         public void fillComboBoxWithGroups(ComboBox comboBox)
