@@ -46,6 +46,9 @@ namespace WpfTray
         {
             switch (name)
             {
+                case "Window1": return new WPF_Explorer_Tree.Window1();
+                case "File_Search": return new WpfTray.Tools.FileSearch.File_Search();
+                case "CopyBackup": return new WpfTray.Tools.CopyBackup.CopyBackup();
                 case "WebServer": return new global::Tools.Network.WebServer.WebServer();
                 case "runCommand": return new global::Tools.Core.runCommand();
                 case "QueryMySQL": return new WpfTray.Tools.QueryMySQL.QueryMySQL();

@@ -237,6 +237,7 @@ namespace WpfTray.Tools.CopyBackup
         {
             try
             {
+                proc = new Process();
                 string cmd = "\"" + fromPath + "\" \"" + toDirPath + "\" /e /h /c /I";
                 proc.StartInfo.CreateNoWindow = true;
                 proc.StartInfo.FileName = "xcopy";
