@@ -49,6 +49,7 @@ namespace WpfTray
                 case "Window1": return new WPF_Explorer_Tree.Window1();
                 case "File_Search": return new WpfTray.Tools.FileSearch.File_Search();
                 case "CopyBackup": return new WpfTray.Tools.CopyBackup.CopyBackup();
+                case "FTPclient": return new global::Tools.Network.SFTP.FTPclient();
                 case "WebServer": return new global::Tools.Network.WebServer.WebServer();
                 case "runCommand": return new global::Tools.Core.runCommand();
                 case "QueryMySQL": return new WpfTray.Tools.QueryMySQL.QueryMySQL();

@@ -1,0 +1,104 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using WellaDor;
+using Xunit;
+
+namespace Tools.Tests
+{
+    /// <summary>FtpUploadCom as FTPclient calls it, against Debian's pyftpdlib on 127.0.0.1.</summary>
+    public class FtpTests : IDisposable
+    {
+        readonly string root = Path.Combine(Path.GetTempPath(), "ftp-" + Guid.NewGuid().ToString("N"));
+        readonly string shared, local;
+        readonly string server;
+        readonly Process ftpd;
+
+        public FtpTests()
+        {
+            shared = Directory.CreateDirectory(Path.Combine(root, "shared")).FullName;
+            local = Directory.CreateDirectory(Path.Combine(root, "local")).FullName;
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            server = "127.0.0.1:" + port;
+            ftpd = Process.Start(new ProcessStartInfo("/usr/bin/python3",
+                "-m pyftpdlib -i 127.0.0.1 -p " + port + " -w -d " + shared + " -u tester -P s3cret")
+            {
+                UseShellExecute = false,
+                RedirectStandardError = true,
+                RedirectStandardOutput = true
+            });
+            ftpd.BeginErrorReadLine();
+            ftpd.BeginOutputReadLine();
+            for (int i = 0; i < 100; i++)
+            {
+                try
+                {
+                    using (new TcpClient("127.0.0.1", port)) return;
+                }
+                catch (SocketException)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+            throw new Exception("the FTP server did not start");
+        }
+
+        public void Dispose()
+        {
+            ftpd.Kill();
+            ftpd.WaitForExit();
+            Directory.Delete(root, true);
+        }
+
+        FtpUploadCom Client(string localFile = "", string password = "s3cret")
+        {
+            return new FtpUploadCom(localFile, server, "tester", password, false);
+        }
+
+        [Fact]
+        public void FileIsUploadedListedDownloadedRenamedAndDeleted()
+        {
+            byte[] content = Enumerable.Range(0, 10000).Select(i => (byte)(i % 251)).ToArray();
+            string source = Path.Combine(local, "data.bin");
+            File.WriteAllBytes(source, content);
+
+            // FTPclient.RunUploadFiles: the local path goes to the constructor and to Upload.
+            Assert.StartsWith("uploaded ok:", Client(source).Upload(source));
+            Assert.Equal(content, File.ReadAllBytes(Path.Combine(shared, "data.bin")));
+
+            Assert.Equal(new[] { "data.bin" }, Client().GetFilesDetailList(false));
+            string details = Client().GetFilesDetailList(true).Single();
+            Assert.Contains("10000", details);
+            Assert.EndsWith("data.bin", details);
+
+            // FTPclient.RunDownloadFiles: Download(downloadPath, name) writes downloadPath\name.
+            string downloadPath = Path.Combine(local, "dl");
+            Assert.StartsWith("downloaded ok:", Client("data.bin").Download(downloadPath, "data.bin"));
+            Assert.Equal(content, File.ReadAllBytes(downloadPath + "\\data.bin"));
+
+            Assert.Equal("rename made", Client().Rename("data.bin", "renamed.bin"));
+            Assert.Equal("directory made", Client().MakeDir("folder"));
+            Assert.Equal(new[] { "folder", "renamed.bin" }, Client().GetFilesDetailList(false).OrderBy(n => n));
+
+            Assert.Equal("file deleted", Client().DeleteFtpFile("renamed.bin", true));
+            Assert.Equal("file deleted", Client().DeleteFtpFile("folder", false));
+            Assert.Empty(Directory.GetFileSystemEntries(shared));
+        }
+
+        [Fact]
+        public void FailedLoginComesBackAsText()
+        {
+            string[] listing = Client(password: "wrong").GetFilesDetailList(false);
+            Assert.Single(listing);
+            Assert.Contains("530", listing[0]);
+            Assert.StartsWith("Error kk9:", Client(password: "wrong").Rename("a", "b"));
+        }
+    }
+}
