@@ -56,6 +56,8 @@ namespace WpfTray
                 case "WifiScanner": return new WpfTray.Tools.HW.WifiScanner();
                 case "PhotoCoverter": return new WpfTray.Tools.PhotoCoverter();
                 case "screenBrightness": return new WpfTray.Tools.screenBrightness();
+                case "MasterVolume": return new WpfTray.Tools.MasterVolume();
+                case "FrmWebBrowserParsing": return new global::Tools.surveillance.FrmWebBrowserParsing();
                 case "video": return new WpfTray.Media.video("");
                 case "sliderSnapToTick": return new WpfTray.Misc._controls.sliderSnapToTick();
                 default: throw new ArgumentException("Unknown tool: " + name);

@@ -503,8 +503,8 @@ namespace WpfTray.Media
         private void btnDelete_Click(object sender, RoutedEventArgs e)
         {
             WpfMessage.TopMostMessageBox("Delete this video ?\n" + fullPath, true, false);
-            // The file is deleted only when isOkClicked is false after the prompt.
-            if (!WpfMessage.isOkClicked)
+            // The file is deleted only when the user confirmed the prompt.
+            if (WpfMessage.isOkClicked)
             {
                 System.IO.File.Delete(fullPath);
                 var processEventArgs = new imageViewer.ProcessEventArgs();
