@@ -52,6 +52,8 @@ namespace WpfTray
                 case "FTPclient": return new global::Tools.Network.SFTP.FTPclient();
                 case "WebServer": return new global::Tools.Network.WebServer.WebServer();
                 case "runCommand": return new global::Tools.Core.runCommand();
+                case "FrmTranslator": return new global::Tools.Network.translator.FrmTranslator("");
+                case "QueryMSSql": return new WpfTray.Tools.QueryMSSql.QueryMSSql();
                 case "QueryMySQL": return new WpfTray.Tools.QueryMySQL.QueryMySQL();
                 case "WifiScanner": return new WpfTray.Tools.HW.WifiScanner();
                 case "PhotoCoverter": return new WpfTray.Tools.PhotoCoverter();
