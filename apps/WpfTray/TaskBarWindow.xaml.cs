@@ -50,6 +50,9 @@ namespace WpfTray
                 case "File_Search": return new WpfTray.Tools.FileSearch.File_Search();
                 case "CopyBackup": return new WpfTray.Tools.CopyBackup.CopyBackup();
                 case "FTPclient": return new global::Tools.Network.SFTP.FTPclient();
+                case "frmNetworkConfig": return new global::Tools.Network.network_config.frmNetworkConfig();
+                case "TwilioSMS": return new global::Tools.Network.Twilio.TwilioSMS();
+                case "FrmFileAssociations": return new global::Tools.Core.TaskBar.FrmFileAssociations();
                 case "WebServer": return new global::Tools.Network.WebServer.WebServer();
                 case "runCommand": return new global::Tools.Core.runCommand();
                 case "FrmTranslator": return new global::Tools.Network.translator.FrmTranslator("");

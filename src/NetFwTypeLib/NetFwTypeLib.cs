@@ -19,6 +19,9 @@ namespace NetFwTypeLib
 	[TypeIdentifier]
 	public interface INetFwPolicy2
 	{
+		// The vtable slots before Rules, left as placeholders so each call reaches its own slot.
+		void _VtblGap1_11();
+
 		/// <summary>
 		/// DispId values must match the COM dispatch IDs; a different value reaches a different
 		/// member.
@@ -52,6 +55,8 @@ namespace NetFwTypeLib
 			set;
 		}
 
+		void _VtblGap1_24();
+
 		[DispId(14)]
 		bool Enabled
 		{
@@ -70,6 +75,8 @@ namespace NetFwTypeLib
 	[ComImport]
 	public interface INetFwRules : IEnumerable
 	{
+		void _VtblGap1_4();
+
 		/// <summary>
 		/// DispId -4 is the standard new-enum ID. The custom marshaler wraps the returned
 		/// enumerator as IEnumerator so the rules can be walked with foreach.
