@@ -81,9 +81,14 @@ namespace BeltaRio
         /// <summary>The first column of the first row as text, "" when there is none.</summary>
         public string fnExecuteScalarSqLite(string sql)
         {
+            return Convert.ToString(Scalar(sql));
+        }
+
+        object Scalar(string sql, params object[] values)
+        {
             using (SqliteConnection connection = Open())
-            using (SqliteCommand command = Command(connection, sql))
-                return Convert.ToString(command.ExecuteScalar());
+            using (SqliteCommand command = Command(connection, sql, values))
+                return command.ExecuteScalar();
         }
 
         public DataSet fillDataSet(string sql)
@@ -151,9 +156,7 @@ namespace BeltaRio
         /// <summary>Writes the sound file of recording id to path.</summary>
         public void getBlobRecordAndSaveIt(string id, string path)
         {
-            using (SqliteConnection connection = Open())
-            using (SqliteCommand command = Command(connection, "SELECT record FROM records WHERE id = @p0", id))
-                File.WriteAllBytes(path, (byte[])command.ExecuteScalar());
+            File.WriteAllBytes(path, (byte[])Scalar("SELECT record FROM records WHERE id = @p0", id));
         }
 
         public void updateRecordDetails(string id, string details, string phoneNumber, string callWith, string reference)
@@ -190,9 +193,7 @@ namespace BeltaRio
         /// <summary>The first user's name, "" when there is none.</summary>
         public string getUserName()
         {
-            using (SqliteConnection connection = Open())
-            using (SqliteCommand command = Command(connection, "SELECT userName FROM T_admin ORDER BY rowid LIMIT 1"))
-                return Convert.ToString(command.ExecuteScalar());
+            return Convert.ToString(Scalar("SELECT userName FROM T_admin ORDER BY rowid LIMIT 1"));
         }
     }
 }
