@@ -191,9 +191,7 @@ public partial class MainWindow : Window
         private void changeCredentials(bool IsInsertNewUser, string userName)
         {
             beltaRio.frmChangeCredentials changeCred = new beltaRio.frmChangeCredentials(IsInsertNewUser);
-            // A name of one character or less counts as no name, and the user-name box stays
-            // editable.
-            if(userName.Length > 1)
+            if(userName.Length > 0)
             {
                 changeCred.txtUserName.IsEnabled = false; 
                 changeCred.txtUserName.Text = userName;

@@ -208,6 +208,7 @@ namespace beltaRio
                 fm.txtEmail.Text = mail;
                 fm.txtBoxDetails2.myText = details2;
                 fm.txtBoxMore.myText = more;
+                fm.txtBoxDetails2.IsChanged = fm.txtBoxMore.IsChanged = false;
                 fm.txtBoxDebt.Text = debt;
                 fm.txtBoxAddress.Text = address;
                 fm.txtBoxCountry.Text = city;

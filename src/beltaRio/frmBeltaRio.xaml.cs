@@ -41,10 +41,8 @@ namespace beltaRio
             {
                 Tools.Core.WpfMessage.TopMostMessageBox("Data changed, Do you like to save it?", true, false);
                 if (Tools.Core.WpfMessage.isOkClicked)
-                {
                     btnSaveClose_Click(null, null);
-                    Close();
-                }
+                Close();
             }
             else
                 Close();
@@ -81,13 +79,16 @@ namespace beltaRio
             {
                 BeltaRio.DalSQLite DAL = new BeltaRio.DalSQLite(dbPath, pass);
 
-
+                // A new contact keeps its personId, so that a later Save updates the same row.
+                if (!isUpdate)
+                    lblID.Content = Guid.NewGuid().ToString("N");
                 DAL.insertUpdateContact(isUpdate, this.txtLastName.Text.Trim(), this.txtFirstName.Text.Trim(),
                                 (this.txtWorkNumber).Text.Trim(), (txtMobilePhone).Text.Trim(),
                                 (txtHomePhone).Text.Trim(), (txtEmail).Text.Trim(), (txtBoxAddress).Text.Trim(),
                                  (txtBoxCountry).Text.Trim(), (txtBoxMore).myText.Trim(), (txtFaxNumber.Text).Trim(),
                                  (txtBoxDetails2.myText).Trim(), (txtBoxDebt).Text.Trim(), (txtDetails).Text.Trim(), comboGroup.Text.Trim(),
                                  "owner", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), (lblID.Content ?? "").ToString());
+                IsUpdate = true;
             }
             catch (Exception ex)
             {
@@ -104,7 +105,7 @@ namespace beltaRio
 
         private void btnSaveOnly_Click(object sender, RoutedEventArgs e)
         {
-            insertUpdate(true);
+            insertUpdate(IsUpdate);
         }
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
@@ -145,7 +146,7 @@ namespace beltaRio
 
             foreach (var item in comboGroup.Items)
             {
-                if (!string.IsNullOrEmpty(groupName) && item.ToString().Contains(groupName))
+                if (!string.IsNullOrEmpty(groupName) && item.ToString() == groupName)
                 {
                     comboGroup.SelectedItem = item;
                     break;

@@ -78,12 +78,12 @@ namespace beltaRio
                 }
             }
 
-            IsCancelClosing = false;
             BeltaRio.DalSQLite DAL = new BeltaRio.DalSQLite(dbPath, pass);
 
             if (DAL.SelectFieldFromT_admin(txtName.Text, "password")
                 == txtPass.Password)
             {
+                IsCancelClosing = false;
                 this.Close();
             }
             else

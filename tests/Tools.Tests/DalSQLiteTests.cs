@@ -94,11 +94,14 @@ namespace Tools.Tests
         }
 
         [Fact]
-        public void DatabaseIsUnreadableWithoutItsKey()
+        public void DatabaseReopensWithItsKeyOnlyAsTheNextStartOpensIt()
         {
             new DalSQLite(dbPath, pass).insertLoginCredentials("ann", "secret", "name", "email");
+            Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
 
+            Assert.Equal("secret", new DalSQLite(dbPath, pass).SelectFieldFromT_admin("ann", "password"));
             Assert.ThrowsAny<Exception>(() => new DalSQLite(dbPath, "wrong key").getUserName());
+            Assert.ThrowsAny<Exception>(() => new DalSQLite(dbPath, "").getUserName());
             Assert.DoesNotContain("secret", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(dbPath)));
         }
     }
