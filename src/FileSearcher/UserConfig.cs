@@ -60,6 +60,7 @@ namespace FileSearcher
         public string MSSqlPass = "";
         public string accountSID = "no data";
         public string accountToken = "no data";
+        public string smtpHost = "";
         public string loadTaskBarBackColor = "#FFF0F0F0";
         public bool loadCurrencyConverterServ;
         public bool loadWeatheForecast;

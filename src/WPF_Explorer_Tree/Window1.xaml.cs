@@ -888,6 +888,7 @@ namespace WPF_Explorer_Tree
         }
         private async void btnCut_Click(object sender, RoutedEventArgs e)
         {
+            isFolder = false;
             isCut = true;
             copyCutFiles();
 
@@ -906,6 +907,13 @@ namespace WPF_Explorer_Tree
         {
             try
             {
+                if (string.Equals(Path.GetFullPath(Source), Path.GetFullPath(Dest), StringComparison.OrdinalIgnoreCase))
+                {
+                    // Same file same directory: nothing is deleted or copied.
+                    WpfWindow.ShowCrashReport("You cannot paste a file with the same name to the same directory!", "Error");
+                    return false;
+                }
+
                 FileInfo fi = new FileInfo(Source);
                 FileInfo di = new FileInfo(Dest);
 
@@ -1212,19 +1220,26 @@ namespace WPF_Explorer_Tree
             float dirSizeMB;
             float dirSizeGB;
 
-            dirSizeBytes = DirSize(new DirectoryInfo(SelectedDirPath));
-            // The integer division happens before the cast, so sizes are truncated to whole units.
-            // For example, 1536 bytes shows as 1 KB.
-            dirSizeKB = (float)(dirSizeBytes / 1024);
-            dirSizeMB = (float)(dirSizeKB / 1024);
-            dirSizeGB = (float)(dirSizeMB / 1024);
+            try
+            {
+                dirSizeBytes = DirSize(new DirectoryInfo(SelectedDirPath));
+                // The integer division happens before the cast, so sizes are truncated to whole units.
+                // For example, 1536 bytes shows as 1 KB.
+                dirSizeKB = (float)(dirSizeBytes / 1024);
+                dirSizeMB = (float)(dirSizeKB / 1024);
+                dirSizeGB = (float)(dirSizeMB / 1024);
 
-            Title = SelectedDirPath + " is: " + dirSizeBytes + " Bytes (" + dirSizeKB + "KB, " + dirSizeMB + "MB, " + dirSizeGB + "GB)";
+                Title = SelectedDirPath + " is: " + dirSizeBytes + " Bytes (" + dirSizeKB + "KB, " + dirSizeMB + "MB, " + dirSizeGB + "GB)";
+            }
+            catch (Exception ex)
+            {
+                WpfWindow.ShowCrashReport(ex.ToString(), "Error fs5");
+            }
         }
 
         /// <summary>
         /// Total is the sum of all file lengths below d, counted recursively. Any unreadable folder
-        /// makes the whole call throw.
+        /// makes the whole call throw, which SizeDirTree_Click reports.
         /// </summary>
         public static long DirSize(DirectoryInfo d)
         {
@@ -1281,6 +1296,8 @@ namespace WPF_Explorer_Tree
                 dirPath = Path.GetDirectoryName(SelectedDirPath);
                 form.textBoxNewName.Text = dirName;
                 form.ShowDialog();
+                if (!form.isSave)
+                    return;
 
                 // Spaces around the new name are trimmed before the move.
                 Directory.Move(SelectedDirPath, dirPath + "\\" + form.textBoxNewName.Text.Trim());

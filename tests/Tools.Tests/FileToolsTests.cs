@@ -33,22 +33,28 @@ namespace Tools.Tests
             return path;
         }
 
-        // Runs one search as File_Search starts it and returns what FoundInfo reported.
         static List<string> Search(SearcherParams param, bool orphan, bool duplicates, string searchedName)
+        {
+            return Search(new object[] { param, orphan, false, duplicates, searchedName });
+        }
+
+        // Runs searches at once, as File_Search starts them, and returns what FoundInfo reported.
+        static List<string> Search(params object[][] states)
         {
             var found = new List<string>();
             int finished = 0;
-            var done = new ManualResetEventSlim();
+            var done = new CountdownEvent(states.Length);
             FoundInfoEventHandler onFound = (e, distinctName) => { lock (found) found.Add(e.Info.Name + "|" + distinctName); };
-            FinishedSearchEventHandler onFinished = () => { Interlocked.Increment(ref finished); done.Set(); };
+            FinishedSearchEventHandler onFinished = () => { Interlocked.Increment(ref finished); done.Signal(); };
             Searcher.FoundInfo += onFound;
             Searcher.FinishedSearch += onFinished;
             try
             {
-                Searcher.Start(new object[] { param, orphan, false, duplicates, searchedName });
+                foreach (object[] state in states)
+                    ThreadPool.QueueUserWorkItem(Searcher.Start, state);
                 Assert.True(done.Wait(10000));
                 Thread.Sleep(100);
-                Assert.Equal(1, finished);
+                Assert.Equal(states.Length, finished);
             }
             finally
             {
@@ -88,6 +94,29 @@ namespace Tools.Tests
             Assert.Equal(new[] { "Report - Copy.pdf|Report.pdf", "Report.pdf|Report.pdf" },
                 Search(plain("Report.pdf", true), false, true, "Report.pdf"));
             Assert.Equal("Report", Searcher.prepareSearch4Duplicates("Copy of Report - Copy (2).pdf"));
+        }
+
+        [Fact]
+        public void DistinctAndDuplicateSearchesRepeatInOneWindowAndListEachPathOnce()
+        {
+            Write("Report.pdf", 10, DateTime.Now);
+            Write("sub/Report - Copy.pdf", 10, DateTime.Now);
+            Write("notes.txt", 5, DateTime.Now);
+            Func<string, SearcherParams> all = name => new SearcherParams(root, true, name, false, DateTime.Now, false, DateTime.Now);
+
+            Func<string[]> distinct = () => Search(new object[] { all(""), false, true, false, "" }).Select(r => r.Split('|')[1]).ToArray();
+            Assert.Equal(new[] { "Report", "notes" }, distinct());
+            Assert.Equal(new[] { "Report", "notes" }, distinct());
+
+            // searchDuplicates: the list is cleared, then one search per listed name runs at once.
+            for (int i = 0; i < 2; i++)
+            {
+                Searcher.distinctListOfFilePath.Clear();
+                Assert.Equal(new[] { "Report - Copy.pdf", "Report.pdf" },
+                    Search(new object[] { all("Report.pdf"), false, false, true, "Report.pdf" },
+                        new object[] { all("Report - Copy.pdf"), false, false, true, "Report - Copy.pdf" })
+                    .Select(r => r.Split('|')[0]));
+            }
         }
 
         [Fact]

@@ -36,7 +36,7 @@ namespace Tools.Network
                 // waits until the server responds or the connection fails.
                 var smtp = new SmtpClient
                 {
-                    Host = "smtp.mailhost.example",
+                    Host = UserConfig.Data.smtpHost,
                     Port = 25,
                     Credentials = new System.Net.NetworkCredential(username, pass),
                     EnableSsl = true,

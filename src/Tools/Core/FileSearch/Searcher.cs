@@ -23,6 +23,12 @@ namespace Tools.Core.FileSearch
         /// <summary>Every file the last scan went through.</summary>
         public static FileInfo[] files = new FileInfo[0];
 
+        /// <summary>
+        /// File_Search's list: the first path of each name key in a distinct search, and every
+        /// path already reported by the duplicate searches started since File_Search cleared it.
+        /// </summary>
+        public static readonly Dictionary<string, string> distinctListOfFilePath = new Dictionary<string, string>();
+
         static volatile bool stopRequested;
 
         static readonly Regex copyMarks = new Regex(@"^(copy of\s+)+|(\s*-\s*copy)?(\s*\(\d+\))*$", RegexOptions.IgnoreCase);
@@ -40,6 +46,9 @@ namespace Tools.Core.FileSearch
             string searchedName = (string)args[4];
 
             stopRequested = false;
+            if (distinct)
+                lock (distinctListOfFilePath)
+                    distinctListOfFilePath.Clear();
             new Thread(() => Search(param, orphan, distinct, duplicates, searchedName)) { IsBackground = true }.Start();
         }
 
@@ -80,7 +89,7 @@ namespace Tools.Core.FileSearch
                     string distinctName = "";
                     if (duplicates)
                     {
-                        if (prepareSearch4Duplicates(file.Name) != searchedKey)
+                        if (prepareSearch4Duplicates(file.Name) != searchedKey || !AddDistinct(file.FullName, file.FullName))
                             continue;
                         distinctName = searchedName;
                     }
@@ -106,16 +115,15 @@ namespace Tools.Core.FileSearch
             }
         }
 
-        // Records the first path of each name key in the search window's list; false when the key
-        // is there already.
+        // Records the first path of each key in distinctListOfFilePath; false when the key is there
+        // already.
         static bool AddDistinct(string key, string path)
         {
-            var list = WpfTray.Tools.FileSearch.File_Search.distinctListOfFilePath;
-            lock (list)
+            lock (distinctListOfFilePath)
             {
-                if (list.ContainsKey(key))
+                if (distinctListOfFilePath.ContainsKey(key))
                     return false;
-                list.Add(key, path);
+                distinctListOfFilePath.Add(key, path);
                 return true;
             }
         }

@@ -60,7 +60,8 @@ namespace Tools.Media.imageViewer
             DirectoryInfo dirInfo = new DirectoryInfo(localPath);
             foreach (var item in dirInfo.GetFiles())
             {
-                if (item.Extension == ".jpg" || item.Extension == ".png" || item.Extension == ".jpeg" || item.Extension == ".tiff" || item.Extension == ".bmp" || item.Extension == ".gif")
+                string ext = item.Extension.ToLower();
+                if (ext == ".jpg" || ext == ".png" || ext == ".jpeg" || ext == ".tiff" || ext == ".bmp" || ext == ".gif")
                 {
                     picFilesList.Add(item.Name);
                 }
@@ -233,7 +234,7 @@ namespace Tools.Media.imageViewer
                 File.Delete(fullpath);
                 this.Close();
                 ProcessEventArgs args = new ProcessEventArgs();
-                args.fileName = pathPublic;
+                args.fileName = fullpath;
                 args.CompletionTime = DateTime.Now;
                 OnProcessCompleted(args);
             }

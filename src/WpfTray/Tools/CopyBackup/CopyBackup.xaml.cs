@@ -511,6 +511,11 @@ namespace WpfTray.Tools.CopyBackup
             {
                 UpdateMessage("Error r54:" + er.ToString(), "red");
             }
+            finally
+            {
+                // The next encryption asks for its own file.
+                encryptedPath = zippedFilePath = "";
+            }
         }
 
         private bool checkPassword(bool needConfirm)
@@ -628,12 +633,14 @@ namespace WpfTray.Tools.CopyBackup
                 this.progressEncrypt.Value = 100;
                 this.UpdateMessage("Finished Encrypting 3DES: " + System.IO.Path.GetFileName(filepath) + ".enf", "green");
 
-                if (isBtnBackupNow)
+                // The backup's own clean-up, once, and only for the zip that backup made.
+                if (isBtnBackupNow && filepath == file2zip)
                 {
+                    isBtnBackupNow = false;
                     UpdateMessage("Deleting zip file (projects): " + file2zip, "red");
                     File.Delete(file2zip);
-                    UpdateMessage("Deleting TMP Directory: " + System.IO.Path.GetDirectoryName(filepath) + "\\" + this.comboList.Text, "red");
-                    System.IO.Directory.Delete((System.IO.Path.GetDirectoryName(filepath)) + "\\" + this.comboList.Text, true);
+                    UpdateMessage("Deleting TMP Directory: " + GlobalToDir[0], "red");
+                    System.IO.Directory.Delete(GlobalToDir[0], true);
                 }
 
                 ProcessEventArgsCopyBackup eventHandler = new ProcessEventArgsCopyBackup();
@@ -1064,6 +1071,13 @@ namespace WpfTray.Tools.CopyBackup
                 {
                     UpdateMessage("There is no *.tmp file in this directory", "red");
                     return false;
+                }
+
+                // Merge alone takes the name from the chunks, as btnDecript_Click does.
+                if (originalFilePath4Compare == "")
+                {
+                    string chunkName = Path.GetFileName(fileEntries[0]).Replace("-DECRYPTED", "").Replace(".tmp", "");
+                    fileNameNo000x = chunkName.Substring(0, chunkName.Length - 10);
                 }
 
                 FileStream Fs = null;

@@ -57,7 +57,7 @@ namespace WpfTray.Tools.FileSearch
             Searcher.FinishedSearch += finished;
             datePickerNEwerThen.SelectedDate = DateTime.Now.Date;
             datePickerOlderThen.SelectedDate = DateTime.Now.Date;
-            distinctListOfFilePath = new Dictionary<string, string>();
+            distinctListOfFilePath = Searcher.distinctListOfFilePath;
             listOfFileNameCounter = new Dictionary<string, int>();
             cbIncludeSubdirectories.Checked += cbIncludeSubdirectories_Checked;
             cbIncludeSubdirectories.Unchecked += cbIncludeSubdirectories_Checked;
@@ -313,7 +313,7 @@ namespace WpfTray.Tools.FileSearch
             try
             {
                 foreach (var finishedList in SearchResultObservCollection)
-                    if (finishedList.FileName.Contains(Searcher.prepareSearch4Duplicates(key)))
+                    if (Searcher.prepareSearch4Duplicates(finishedList.FileName) == key)
                     {
                         changeRowColor(key);
                         SearchResultObservCollectionNoSingles.Add(new SearchResults {Path = finishedList.Path, Size = finishedList.Size, LastModified = finishedList.LastModified, FileName = finishedList.FileName, backgroundColor = bgColor});
@@ -535,6 +535,8 @@ namespace WpfTray.Tools.FileSearch
 
         private void Window_Closing(object sender, CancelEventArgs e)
         {
+            Searcher.FoundInfo -= Searcher_FoundInfo;
+            Searcher.FinishedSearch -= finished;
             FileSearcher.UserConfig.Data.SearchDir = tbDir.Text;
             FileSearcher.UserConfig.Data.IncludeSubDirsChecked = cbIncludeSubdirectories.IsChecked.Value;
             FileSearcher.UserConfig.Data.FileName = tbFileName.Text;
