@@ -306,8 +306,8 @@ namespace WellaDor
                 while (contentLen != 0)
                 {
                     strm.Write(buff, 0, contentLen);
-                    contentLen = fs.Read(buff, 0, buffLength);
                     partial = partial + contentLen;
+                    contentLen = fs.Read(buff, 0, buffLength);
                     // For example, 4096 bytes counted out of a 10000-byte file gives 40.96, which
                     // is reported as 40.
                     double percent = (partial / fileInf.Length) * 100;
@@ -366,9 +366,9 @@ namespace WellaDor
                 while (readCount > 0)
                 {
                     outputStream.Write(buffer, 0, readCount);
+                    totalReaded = totalReaded + readCount;
                     readCount = ftpStream.Read(buffer, 0, bufferSize);
 
-                    totalReaded = totalReaded + readCount;
                     // With size 10000 and 2048 bytes counted, this gives 20.48, which is reported
                     // as 20.
                     percent = (totalReaded / size) * 100;

@@ -20,7 +20,7 @@ namespace RavSoft.GoogleTranslator
         /// <summary>The failure of the last translation, null when it succeeded.</summary>
         public Exception Error { get; private set; }
 
-        /// <summary>Where the translated text can be heard.</summary>
+        /// <summary>Kept by frmTranslator, which never plays it: this stand-in leaves it empty.</summary>
         public string TranslationSpeechUrl { get; private set; }
 
         public TimeSpan TranslationTime { get; private set; }
@@ -31,9 +31,8 @@ namespace RavSoft.GoogleTranslator
             Error = null;
             try
             {
-                string target = codes[targetLanguage];
                 string url = "https://translate.googleapis.com/translate_a/single?client=gtx&dt=t&sl=" +
-                    codes[sourceLanguage] + "&tl=" + target + "&q=" + Uri.EscapeDataString(sourceText);
+                    codes[sourceLanguage] + "&tl=" + codes[targetLanguage] + "&q=" + Uri.EscapeDataString(sourceText);
                 string reply;
                 using (var client = new WebClient { Encoding = Encoding.UTF8 })
                     reply = client.DownloadString(url);
@@ -42,9 +41,6 @@ namespace RavSoft.GoogleTranslator
                 var translation = new StringBuilder();
                 foreach (object part in (object[])((object[])new JavaScriptSerializer().DeserializeObject(reply))[0])
                     translation.Append(((object[])part)[0]);
-
-                TranslationSpeechUrl = "https://translate.googleapis.com/translate_tts?client=gtx&ie=UTF-8&tl=" +
-                    target + "&q=" + Uri.EscapeDataString(translation.ToString());
                 return translation.ToString();
             }
             catch (Exception ex)

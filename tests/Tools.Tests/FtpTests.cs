@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -18,17 +19,33 @@ namespace Tools.Tests
         readonly string server;
         readonly Process ftpd;
 
+        // pyftpdlib refuses SIZE in ASCII mode, the mode FtpWebRequest leaves SIZE in; IIS answers
+        // it in either mode, and so does the test's server.
+        const string ftpdScript = @"import runpy, pyftpdlib.handlers as h
+size = h.FTPHandler.ftp_SIZE
+def ftp_SIZE(self, path):
+    kept, self._current_type = self._current_type, 'i'
+    try:
+        size(self, path)
+    finally:
+        self._current_type = kept
+h.FTPHandler.ftp_SIZE = ftp_SIZE
+runpy.run_module('pyftpdlib', run_name='__main__')
+";
+
         public FtpTests()
         {
             shared = Directory.CreateDirectory(Path.Combine(root, "shared")).FullName;
             local = Directory.CreateDirectory(Path.Combine(root, "local")).FullName;
+            string script = Path.Combine(root, "ftpd.py");
+            File.WriteAllText(script, ftpdScript);
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             server = "127.0.0.1:" + port;
             ftpd = Process.Start(new ProcessStartInfo("/usr/bin/python3",
-                "-m pyftpdlib -i 127.0.0.1 -p " + port + " -w -d " + shared + " -u tester -P s3cret")
+                script + " -i 127.0.0.1 -p " + port + " -w -d " + shared + " -u tester -P s3cret")
             {
                 UseShellExecute = false,
                 RedirectStandardError = true,
@@ -70,7 +87,11 @@ namespace Tools.Tests
             File.WriteAllBytes(source, content);
 
             // FTPclient.RunUploadFiles: the local path goes to the constructor and to Upload.
-            Assert.StartsWith("uploaded ok:", Client(source).Upload(source));
+            var progress = new List<int>();
+            FtpUploadCom uploader = Client(source);
+            uploader.FtpProgress += (sender, e) => progress.Add(e.ActualPercentage);
+            Assert.StartsWith("uploaded ok:", uploader.Upload(source));
+            Assert.Equal(new[] { 20, 40, 61, 81, 100 }, progress);
             Assert.Equal(content, File.ReadAllBytes(Path.Combine(shared, "data.bin")));
 
             Assert.Equal(new[] { "data.bin" }, Client().GetFilesDetailList(false));
@@ -80,7 +101,12 @@ namespace Tools.Tests
 
             // FTPclient.RunDownloadFiles: Download(downloadPath, name) writes downloadPath\name.
             string downloadPath = Path.Combine(local, "dl");
-            Assert.StartsWith("downloaded ok:", Client("data.bin").Download(downloadPath, "data.bin"));
+            progress.Clear();
+            FtpUploadCom downloader = Client("data.bin");
+            downloader.FtpProgressDownload += (sender, e) => progress.Add(e.ActualPercentage);
+            Assert.StartsWith("downloaded ok:", downloader.Download(downloadPath, "data.bin"));
+            Assert.True(progress.Count > 1);
+            Assert.Equal(100, progress.Last());
             Assert.Equal(content, File.ReadAllBytes(downloadPath + "\\data.bin"));
 
             Assert.Equal("rename made", Client().Rename("data.bin", "renamed.bin"));

@@ -204,10 +204,8 @@ namespace Tools.Network.SFTP
                         // width.
                         string filename = path.Substring(path.IndexOf(' ') + 31);
 
-                        if (isCalcR)
+                        if (isCalcR && Items[2] != "<DIR>")
                         {
-                            // The sum uses Convert.ToInt32 on the size column. A "<DIR>" entry
-                            // throws here, which falls through to the catch.
                             dirBiteCounter = dirBiteCounter + Convert.ToInt32(Items[2]);
                         }
                         
@@ -216,8 +214,8 @@ namespace Tools.Network.SFTP
                                  {
                                      Name = filename,
                                      size = Items[2],
-                                     date = Items[1],
-                                     hour = filedata[2],
+                                     date = filedata[2],
+                                     hour = Items[1],
                                      DoingWhat = ftpFile.ProcedureType.nothing
                                  });
                     }
@@ -309,15 +307,9 @@ namespace Tools.Network.SFTP
             if (listViewRemote.SelectedValue.ToString().Contains("<DIR>"))
             {
                 DIRname = listViewRemote.SelectedValue.ToString().Split(',')[0];
+                txtServerIP.Text = txtServerIP.Text + "/" + DIRname;
 
-                // The folder is appended only if its name is not already in the path text. A
-                // folder whose name already appears anywhere in the path is not entered.
-                if (!txtServerIP.Text.Contains(DIRname))
-                {
-                    txtServerIP.Text = txtServerIP.Text + "/" + DIRname;
-
-                    Title = "Ftp:" + txtServerIP.Text;
-                }
+                Title = "Ftp:" + txtServerIP.Text;
                 btnApply_Click(null, null);
                 btnRefreshServer_Click(null, null);
 
@@ -777,8 +769,8 @@ namespace Tools.Network.SFTP
         }
 
         /// <summary>
-        /// The old name is the text before the first comma in the selected item's ToString. If
-        /// nothing is selected, SelectedItem is null and the call throws into the catch.
+        /// The old name is the selected row's Name. If nothing is selected, SelectedItem is null and
+        /// the call throws into the catch.
         /// </summary>
         private void menuRename_Click(object sender, RoutedEventArgs e)
         {
@@ -791,7 +783,7 @@ namespace Tools.Network.SFTP
                 }
 
                 string selectedText =
-                    listViewRemote.SelectedItem.ToString().Split(',')[0];
+                    ((ftpFile)listViewRemote.SelectedItem).Name;
 
                 InputDialogBox dlg = new InputDialogBox();
                 dlg.txtResponse.Text = selectedText;

@@ -163,6 +163,7 @@ namespace WpfTray.Tools.QueryMSSql
 
         private void _ExecuteQuery_Click(object sender, RoutedEventArgs e)
         {
+            btnExecuteQuery_Click(null, null);
         }
         /// <summary>
         /// Runs the selected text, or the whole editor when nothing is selected, against the server
@@ -211,8 +212,8 @@ namespace WpfTray.Tools.QueryMSSql
         }
 
         /// <summary>
-        /// Handler for both the Execute button and F5 (called with null arguments), so it must not
-        /// use sender or e.
+        /// Handler for the Execute button, F5 and the Execute Query menu (the last two call it with
+        /// null arguments), so it must not use sender or e.
         /// </summary>
         private void btnExecuteQuery_Click(object sender, RoutedEventArgs e)
         {

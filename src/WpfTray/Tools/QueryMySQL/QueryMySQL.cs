@@ -131,7 +131,7 @@ namespace WpfTray.Tools.QueryMySQL
     
         private void _ExecuteQuery_Click(object sender, RoutedEventArgs e)
         {
-
+            btnExecuteQuery_Click(null, null);
         }
 
         private void btnSave_Click(object sender, RoutedEventArgs e)
