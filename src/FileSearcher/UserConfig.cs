@@ -61,6 +61,8 @@ namespace FileSearcher
         public string accountSID = "no data";
         public string accountToken = "no data";
         public string smtpHost = "";
+        public string openWeatherMapKey = "";
+        public string webServerUrl = "http://localhost:8080/";
         public string loadTaskBarBackColor = "#FFF0F0F0";
         public bool loadCurrencyConverterServ;
         public bool loadWeatheForecast;

@@ -8,17 +8,16 @@ namespace UserRegistration
         public static string os = Environment.OSVersion.VersionString;
 
         /// <summary>
-        /// Writes one time-stamped line to fileName (relative names lie beside the program);
-        /// append false starts the file anew.
+        /// Writes one time-stamped line to fileName (a relative name is taken from the current
+        /// directory, where frmNetworkConfig's "Open Log" reads it); append false starts the file anew.
         /// </summary>
         public static void writeLog(string text, string fileName, bool append)
         {
-            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, fileName);
             string line = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "  " + text + Environment.NewLine;
             if (append)
-                File.AppendAllText(path, line);
+                File.AppendAllText(fileName, line);
             else
-                File.WriteAllText(path, line);
+                File.WriteAllText(fileName, line);
         }
     }
 }

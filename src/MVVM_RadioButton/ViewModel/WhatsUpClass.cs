@@ -8,15 +8,15 @@ namespace MVVM_RadioButton.ViewModel
     public static class WhatsUpClass
     {
         /// <summary>
-        /// The service's reply ("Success!" when sent), or the error. text arrives URL-encoded and
-        /// is sent as it is.
+        /// The service's reply ("Success!" when sent), or the error. text is the message as written,
+        /// URL-encoded here.
         /// </summary>
         public static string sendWhatsUp(string apiKey, string text, string phone)
         {
             try
             {
                 string url = "https://api.textmebot.com/send.php?recipient=" + Uri.EscapeDataString(phone) +
-                    "&apikey=" + Uri.EscapeDataString(apiKey) + "&text=" + text;
+                    "&apikey=" + Uri.EscapeDataString(apiKey) + "&text=" + Uri.EscapeDataString(text);
                 using (var client = new WebClient { Encoding = Encoding.UTF8 })
                     return client.DownloadString(url);
             }

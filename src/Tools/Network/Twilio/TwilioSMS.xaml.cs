@@ -68,7 +68,7 @@ namespace Tools.Network.Twilio
         }
         void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            fetchPasswords(true);            
+            fetchPasswords(false);            
             txtWhatsUp.Focus();            
         }
 

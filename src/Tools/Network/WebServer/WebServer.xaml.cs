@@ -10,7 +10,7 @@ namespace Tools.Network.WebServer
 {
     public partial class WebServer : Window
     {
-        public static string url = "http://203.0.113.10:8080/";
+        public static string url = UserConfigUrl();
         public static HttpListener listener;
         public static int pageViews = 0;
         public static int requestCount = 0;
@@ -60,6 +60,13 @@ namespace Tools.Network.WebServer
         private Thread listenThread1;
         private static Boolean runServer = true;
 
+        // The address to listen on and to link to: webServerUrl in UserConfig, this machine by default.
+        static string UserConfigUrl()
+        {
+            FileSearcher.UserConfig.Load();
+            return FileSearcher.UserConfig.Data.webServerUrl;
+        }
+
         public WebServer()
         {
             this.InitializeComponent();
@@ -77,7 +84,7 @@ namespace Tools.Network.WebServer
                 write2rtb("Listening for connections on: " + url + "\r" + "-------------------------------------------------------");
 
                 // start new thread to run the code needed for the web server
-                listenThread1 = new Thread(new ParameterizedThreadStart(startlistener));
+                listenThread1 = new Thread(new ParameterizedThreadStart(startlistener)) { IsBackground = true };
                 listenThread1.Start();
 
             }
@@ -137,6 +144,7 @@ namespace Tools.Network.WebServer
                 if (req.HttpMethod == "POST" && req.Url.AbsolutePath == "/shutdown")
                 {
                     write2rtb("-------------- Shutdown Requested !! --------------");
+                    runServer = false;
                     data_text = Encoding.UTF8.GetBytes(String.Format(pageShutdownConfirmation, pageViews, disabledStr));
                 }
                 if (req.HttpMethod == "GET" && req.Url.AbsolutePath == "/shutdown")

@@ -50,7 +50,7 @@ namespace Tools.Network.network_config
         String[] phoneBumbers;
         private int trySends;
         private bool isUsedGOTO;
-        private static readonly string apiKey = "YOUR_OPENWEATHERMAP_API_KEY";
+        private static string apiKey => FileSearcher.UserConfig.Data.openWeatherMapKey;
         private static readonly string baseUrlDayly = "http://api.openweathermap.org/data/2.5/weather";
         private static readonly string baseUrlForecast = "http://api.openweathermap.org/data/2.5/forecast";
         public frmNetworkConfig()
@@ -283,7 +283,7 @@ namespace Tools.Network.network_config
             {
                 if (ni.NetworkInterfaceType != NetworkInterfaceType.Loopback)
                 {
-                    str = ni.Description;
+                    str += ni.Description;
                     foreach (UnicastIPAddressInformation ip in ni.GetIPProperties().UnicastAddresses)
                     {
 
@@ -395,8 +395,9 @@ namespace Tools.Network.network_config
         {
             Dispatcher?.BeginInvoke(new Action(() => { updateUI("Please wait...."); }));
             // A null sender means the daily timer made the call, not the button. Only a button
-            // press sets the flag and clears the buffered text. A timer run keeps any forecast
-            // that testWeather already stored, so the currency lines are appended after it.
+            // press sets the flag and clears the buffered text. A timer run keeps the forecast
+            // that the same run's testWeather stored (timer_Elapsed clears the text before each
+            // run), so the currency lines are appended after it.
             if (sender != null) { isButtonPressedCurrency = true; displayCurrencyWithWeather = ""; }
 
             var bgw = new BackgroundWorker();
@@ -430,8 +431,8 @@ namespace Tools.Network.network_config
                 double dolarTrunk = truncatedeDolar / 100;
 
                 // A symbol is added to a rate only when the euro is below 3.8 or the dollar is
-                // below 3.3. The symbols are kept URL-encoded because the message text is passed
-                // as is to sendWhatsUp.
+                // below 3.3. The symbols are kept URL-encoded; sendToNumbers decodes the text before
+                // sendWhatsUp.
                 if (euroTrunk < 3.8) { euroCurse = " <<  %F0%9F%92%AB"; }
                 if (dolarTrunk < 3.3) { dolarCurse = " <<  %F0%9F%92%A5"; }
 
@@ -496,18 +497,13 @@ namespace Tools.Network.network_config
                     // Each of the four pings waits up to 1000 ms. The 1 s delay in finally runs
                     // whether or not a ping throws, so the attempts stay evenly spaced.
                     PingReply reply = ping.Send(ip, 1000);
-                    string error = reply.Status.ToString().ToLower();
                     if (reply != null)
                     {
-                        if (error.Contains("error") || error.Contains("timeout"))
-                        {
-                            tbGeoLocationCurrenciesWeather.Background = new SolidColorBrush(Colors.Tomato);
-                        }
                         tbGeoLocationCurrenciesWeather.Text += reply.Status.ToString()
                          + " Roundtrip : " + reply.RoundtripTime.ToString()
                          + " Address : " + reply.Address?.ToString()
                          + " at: " + DateTime.Now.ToString("H:mm:ss") + Environment.NewLine;
-                        tbGeoLocationCurrenciesWeather.Background = new SolidColorBrush(Colors.LightGreen);
+                        tbGeoLocationCurrenciesWeather.Background = new SolidColorBrush(reply.Status == IPStatus.Success ? Colors.LightGreen : Colors.Tomato);
                         tbGeoLocationCurrenciesWeather.Foreground = new SolidColorBrush(Colors.Black);
                     }
                 }
@@ -582,6 +578,7 @@ namespace Tools.Network.network_config
                 // the currency request so that the forecast normally comes first in the sent text.
                 this.Dispatcher?.BeginInvoke((Action)delegate
                  {
+                     displayCurrencyWithWeather = "";
                      if (checkBoxGetWeather.IsChecked ?? false) { btnGetWeather_Click(null, null); }
                      if (checkBoxPhoneListSendCurrency.IsChecked ?? false) { btnCurrencyConverter_Click(null, null); }
                  });
@@ -615,7 +612,7 @@ namespace Tools.Network.network_config
                     trySends++;
                     if (String.IsNullOrEmpty(phoneNumber)) { goto nextPhoneNumber; }
                     string status = MVVM_RadioButton.ViewModel.WhatsUpClass.sendWhatsUp(passTextMeBot,
-                                displayCurrencyWithWeather,
+                                Uri.UnescapeDataString(displayCurrencyWithWeather),
                                 phoneNumber
                                 );
                     // Every send attempt is logged, including retries. Dashes are removed and line
@@ -726,7 +723,7 @@ namespace Tools.Network.network_config
 
         private void btnTestWeather_Click(object sender, RoutedEventArgs e)
         {
-            string appkey = "YOUR_OPENWEATHERMAP_APP_ID";
+            string appkey = apiKey;
             string reqStrDaily = "http://api.openweathermap.org/data/2.5/weather?q=@LOC@&mode=html&units=metric&APPID=" + appkey;
 
             wb0.Visibility = Visibility.Visible;
@@ -860,9 +857,9 @@ namespace Tools.Network.network_config
         }
         private void btnStart_Click(object sender, RoutedEventArgs e)
         {
-            // The stopwatch starts before the download is queued, so the measured time also
-            // includes connection setup.
-            timer.Start();
+            // The stopwatch restarts before the download is queued, so the measured time is this
+            // download's alone and includes connection setup.
+            timer.Restart();
             Dispatcher.BeginInvoke(new Action(async () => await DownloadFile()));
 
         }
@@ -877,6 +874,7 @@ namespace Tools.Network.network_config
 
                 // The file keeps the last segment of the URL path as its name and overwrites any
                 // earlier download of the same name.
+                Directory.CreateDirectory(downloadSpeedPath);
                 filePath = Path.Combine(downloadSpeedPath, fileName);
                 var progress = new Progress<float>();
                 progress.ProgressChanged += Progress_ProgressChanged1;
@@ -917,7 +915,7 @@ namespace Tools.Network.network_config
 
         private void btnOpenDir_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start(downloadSpeedPath);
+            Process.Start(Directory.CreateDirectory(downloadSpeedPath).FullName);
         }
 
         private void checkBoxRunTimer_Checked(object sender, RoutedEventArgs e)
