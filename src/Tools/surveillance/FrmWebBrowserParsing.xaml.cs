@@ -173,13 +173,11 @@ namespace Tools.surveillance
             }
         }
 
-        /// <summary>
-        /// Each key release calls btnRun_Click, which reads the interval again but also toggles
-        /// Run/Stop.
-        /// </summary>
         private void txtCheckEvery_KeyUp(object sender, KeyEventArgs e)
         {
-            btnRun_Click(null, null);
+            short typed;
+            if (short.TryParse(txtCheckEvery.Text, out typed))
+                seconds = typed;
         }
 
         /// <summary>
@@ -467,14 +465,16 @@ namespace Tools.surveillance
         }
 
         /// <summary>
-        /// OnLoad reads the whole file and releases it, so the same path can be overwritten.
-        /// IgnoreImageCache stops WPF reusing an earlier decode of the same URI.
+        /// source is a capture's file name, relative to the current directory where it was saved;
+        /// it is loaded from its full path, as WPF would look for a relative URI among the
+        /// application's resources. OnLoad reads the whole file and releases it, so the same path
+        /// can be overwritten. IgnoreImageCache stops WPF reusing an earlier decode of the same URI.
         /// </summary>
         public static ImageSource BitmapFromUri(Uri source)
         {
             var bitmap = new BitmapImage();
             bitmap.BeginInit();
-            bitmap.UriSource = source;
+            bitmap.UriSource = new Uri(System.IO.Path.GetFullPath(source.OriginalString));
             //*********************The line below forced the image update in visual interface******************************
             //**********Without these lines the images won't refresh in visual interface after assigning Source*********
             bitmap.CacheOption = BitmapCacheOption.OnLoad;

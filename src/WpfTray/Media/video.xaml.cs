@@ -248,12 +248,10 @@ namespace WpfTray.Media
                 if (openFileDialog.ShowDialog() == true)
                 {
                     mePlayer.Source = new Uri(openFileDialog.FileName);
+                    fullPath = openFileDialog.FileName;
+                    videoName = System.IO.Path.GetFileName(openFileDialog.FileName);
+                    btnPlay_Click(null, null);
                 }
-
-                // Runs even when the dialog is cancelled; FileName is then empty, so videoName
-                // becomes empty.
-                videoName = System.IO.Path.GetFileName(openFileDialog.FileName);
-                btnPlay_Click(null, null);
             }
             catch (Exception err)
             {
@@ -452,8 +450,7 @@ namespace WpfTray.Media
 
             if (e.Key == Key.Left)
             {
-                // Checks only the 0–59 seconds part, so at e.g. 1:02 the Left key does nothing.
-                if (mePlayer.Position.Seconds > 3)
+                if (mePlayer.Position.TotalSeconds > 3)
                 {
                     var remove5sec = TimeSpan.FromSeconds(-5);
                     mePlayer.Position = mePlayer.Position.Add(remove5sec);

@@ -41,7 +41,7 @@ namespace WpfTray.Tools
                 }
                 else
                 {
-                    sliderBrightness.TickFrequency = bLevels.Count();
+                    sliderBrightness.TickFrequency = 1;
                     // The slider range is 0 to Count - 1, one position per level.
                     sliderBrightness.Maximum = bLevels.Count() - 1;
                     // Assigning Value raises ValueChanged when it differs, which writes brightness

@@ -293,12 +293,10 @@ namespace WpfTray.Tools.HW
                         }
                         else if (strLine.IndexOf("BSSID") > 0)
                         {
-                            // "BSSID" + 6.ToString() is the text "BSSID6", so this is -1 whenever
-                            // that text is absent. It only runs ahead of intCount, which is reset
-                            // to 0 for each SSID, when "BSSID6" appears on the line.
-                            if (Convert.ToInt32(strLine.IndexOf("BSSID" + 6.ToString())) > intCount)
+                            // intCount counts the BSSIDs of the current SSID: each one after the
+                            // first starts a row of its own.
+                            if (intCount++ > 0)
                             {
-                                intCount = Convert.ToInt32(strLine.IndexOf("BSSID" + 6.ToString()));
                                 intNetworks++;
                                 // A new row for an extra BSSID inherits the SSID-level fields from
                                 // the row before it, because netsh prints those only once per
