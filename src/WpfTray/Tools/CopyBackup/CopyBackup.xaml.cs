@@ -496,8 +496,11 @@ namespace WpfTray.Tools.CopyBackup
                         File.Delete(file);
                         UpdateMessage("Deleting .tmp file: " + file, "red");
                     }
-                    UpdateMessage("Deleting zip file: " + zippedFilePath, "red");
-                    File.Delete(zippedFilePath);
+                    if (!string.IsNullOrWhiteSpace(zippedFilePath))
+                    {
+                        UpdateMessage("Deleting zip file: " + zippedFilePath, "red");
+                        File.Delete(zippedFilePath);
+                    }
                 }
                 else
                 {
