@@ -555,8 +555,9 @@ public partial class MainWindow : Window
                     MessageBox.Show("Please select a record first");
                     return;
                 }
-                // callWith, reference and id come from the last left-click selection, not from the
-                // row under the right click.
+                // callWith, reference and id are read again from the selected row, however it was
+                // selected (keyboard, or the right click itself).
+                dgRecords_MouseLeftButtonUp(null, null);
                 if (MessageBox.Show("Do you want to delete this record: " + callWith + " " + reference + " ?", "Question",
                                    MessageBoxButton.YesNo) == MessageBoxResult.No)
                 {

@@ -173,10 +173,11 @@ namespace BeltaRio
                 comboBox.Items.Add(Convert.ToString(row[0]));
         }
 
+        /// <summary>The password is stored hashed (constants.HashPassword); logins check it with VerifyPassword.</summary>
         public bool insertLoginCredentials(string userName, string password, string name, string email)
         {
             return ExecuteNonQuery("INSERT INTO T_admin (userName, password, name, email) VALUES (@p0, @p1, @p2, @p3)",
-                userName, password, name, email) == 1;
+                userName, controls.alvirex.constants.HashPassword(password), name, email) == 1;
         }
 
         /// <summary>The named column of the user's row, or null when there is no such user.</summary>
@@ -188,7 +189,8 @@ namespace BeltaRio
 
         public bool updateLoginCredentials(string userName, string newPassword)
         {
-            return ExecuteNonQuery("UPDATE T_admin SET password = @p0 WHERE userName = @p1", newPassword, userName) > 0;
+            return ExecuteNonQuery("UPDATE T_admin SET password = @p0 WHERE userName = @p1",
+                controls.alvirex.constants.HashPassword(newPassword), userName) > 0;
         }
 
         /// <summary>The first user's name, "" when there is none.</summary>

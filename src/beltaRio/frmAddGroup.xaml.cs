@@ -2,7 +2,7 @@ using BeltaRio;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
+using Microsoft.Data.Sqlite;
 
 using System.Windows;
 using System.Windows.Controls;
@@ -33,7 +33,7 @@ namespace beltaRio
                 string qry = "insert into groups (GroupName,CreationDate,owner) values ('" + txtGroupName.Text.Trim().Replace("'", "''") + "','" + DateTime.Now.ToString("yyyy-MM-dd") + "','owner')";
                 DalSql.fnExecuteNonQuerySqLite(qry);
                 txtGroupName.Text = "";
-            }catch(SqlException ex)
+            }catch(SqliteException ex)
             {
                 MessageBox.Show(ex.ToString(), "2qx");
             }
@@ -74,7 +74,7 @@ namespace beltaRio
                 DalSql.fnExecuteNonQuerySqLite(qry);
                 loadList();
             }
-            catch (SqlException ex)
+            catch (SqliteException ex)
             {
                 MessageBox.Show(ex.ToString(), "2xx");
             }
@@ -87,7 +87,7 @@ namespace beltaRio
                 // SelectedValue is null when the selection is cleared, and ToString then throws
                 // NullReferenceException. The catch here does not handle that exception.
                 selectedGroup = listBoxGroups.SelectedValue.ToString();
-            }catch(SqlException ex)
+            }catch(SqliteException ex)
             {
                 MessageBox.Show(ex.ToString(), "2x3");
             }

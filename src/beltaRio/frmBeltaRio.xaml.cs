@@ -40,9 +40,11 @@ namespace beltaRio
             if(txtBoxDetails2.IsChanged || txtBoxMore.IsChanged)
             {
                 Tools.Core.WpfMessage.TopMostMessageBox("Data changed, Do you like to save it?", true, false);
+                // Saving closes the window itself, and only once the required fields are filled.
                 if (Tools.Core.WpfMessage.isOkClicked)
                     btnSaveClose_Click(null, null);
-                Close();
+                else
+                    Close();
             }
             else
                 Close();
@@ -105,6 +107,12 @@ namespace beltaRio
 
         private void btnSaveOnly_Click(object sender, RoutedEventArgs e)
         {
+            // The same required fields as btnSaveClose_Click.
+            if (comboGroup.SelectedItem == null || string.IsNullOrWhiteSpace(txtFirstName.Text) || string.IsNullOrWhiteSpace(txtLastName.Text))
+            {
+                MessageBox.Show("Please choose a group, first name and last name");
+                return;
+            }
             insertUpdate(IsUpdate);
         }
 

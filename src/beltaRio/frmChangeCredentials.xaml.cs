@@ -61,7 +61,7 @@ namespace beltaRio
             }
             else
             {
-                if (DAL.SelectFieldFromT_admin(userName,"password") == txtOldPassword.Password)
+                if (controls.alvirex.constants.VerifyPassword(txtOldPassword.Password, DAL.SelectFieldFromT_admin(userName,"password")))
                 {
                     isDbRunFine = DAL.updateLoginCredentials(userName, txtConfirmPass.Password);
                 }

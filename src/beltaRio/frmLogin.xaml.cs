@@ -54,7 +54,7 @@ namespace beltaRio
             {
                 if (btnGo.Content.ToString() == "Admin Login")
                 {
-                    if (txtName.Text == "admin" && txtPass.Password == controls.alvirex.constants.hashAdmin)
+                    if (txtName.Text == "admin" && controls.alvirex.constants.VerifyPassword(txtPass.Password, controls.alvirex.constants.hashAdmin))
                     {
                         controls.alvirex.constants.isToolsGlobalAdmin = true;
                         IsAdminEventTrue(e);
@@ -80,8 +80,8 @@ namespace beltaRio
 
             BeltaRio.DalSQLite DAL = new BeltaRio.DalSQLite(dbPath, pass);
 
-            if (DAL.SelectFieldFromT_admin(txtName.Text, "password")
-                == txtPass.Password)
+            if (controls.alvirex.constants.VerifyPassword(txtPass.Password,
+                DAL.SelectFieldFromT_admin(txtName.Text, "password")))
             {
                 IsCancelClosing = false;
                 this.Close();

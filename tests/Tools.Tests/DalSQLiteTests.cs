@@ -3,6 +3,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using BeltaRio;
+using controls.alvirex;
 using Xunit;
 
 namespace Tools.Tests
@@ -85,12 +86,22 @@ namespace Tools.Tests
             Assert.Equal("1", dal.fnExecuteScalarSqLite("select count(*) from T_admin"));
             Assert.Equal("ann", dal.getUserName());
 
-            Assert.Equal("secret", dal.SelectFieldFromT_admin("ann", "password"));
-            Assert.Null(dal.SelectFieldFromT_admin("nobody", "password"));
+            // frmLogin and frmChangeCredentials check the typed password against the stored hash.
+            string stored = dal.SelectFieldFromT_admin("ann", "password");
+            Assert.DoesNotContain("secret", stored);
+            Assert.True(constants.VerifyPassword("secret", stored));
+            Assert.False(constants.VerifyPassword("Secret", stored));
+            Assert.False(constants.VerifyPassword("secret", dal.SelectFieldFromT_admin("nobody", "password")));
 
             Assert.True(dal.updateLoginCredentials("ann", "n3w"));
-            Assert.Equal("n3w", new DalSQLite(dbPath, pass).SelectFieldFromT_admin("ann", "password"));
+            stored = new DalSQLite(dbPath, pass).SelectFieldFromT_admin("ann", "password");
+            Assert.True(constants.VerifyPassword("n3w", stored));
+            Assert.False(constants.VerifyPassword("secret", stored));
             Assert.False(dal.updateLoginCredentials("nobody", "x"));
+
+            // The tools' admin login of the README: admin / admin.
+            Assert.True(constants.VerifyPassword("admin", constants.hashAdmin));
+            Assert.False(constants.VerifyPassword("admin1", constants.hashAdmin));
         }
 
         [Fact]
@@ -99,7 +110,7 @@ namespace Tools.Tests
             new DalSQLite(dbPath, pass).insertLoginCredentials("ann", "secret", "name", "email");
             Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
 
-            Assert.Equal("secret", new DalSQLite(dbPath, pass).SelectFieldFromT_admin("ann", "password"));
+            Assert.True(constants.VerifyPassword("secret", new DalSQLite(dbPath, pass).SelectFieldFromT_admin("ann", "password")));
             Assert.ThrowsAny<Exception>(() => new DalSQLite(dbPath, "wrong key").getUserName());
             Assert.ThrowsAny<Exception>(() => new DalSQLite(dbPath, "").getUserName());
             Assert.DoesNotContain("secret", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(dbPath)));

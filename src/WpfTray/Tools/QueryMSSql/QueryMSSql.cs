@@ -141,7 +141,7 @@ namespace WpfTray.Tools.QueryMSSql
         private void passwordBoxEncrypted_PasswordChanged(object sender, RoutedEventArgs e)
         {
             // Typing the admin value into the password box restores the sample query text.
-            if (passwordBoxEncrypted.Password == controls.alvirex.constants.hashAdmin)
+            if (controls.alvirex.constants.VerifyPassword(passwordBoxEncrypted.Password, controls.alvirex.constants.hashAdmin))
             {
                 statusBarTextBlock.Text = "";
                 tbCommands.Text = Query;
