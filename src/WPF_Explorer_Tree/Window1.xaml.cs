@@ -296,7 +296,8 @@ namespace WPF_Explorer_Tree
                 }
 
                 int bytesReturned = 0;
-                DeviceIoControl(handle,
+                // DeviceIoControl returns zero when the drive was not ejected.
+                int ejected = DeviceIoControl(handle,
                     IOCTL_STORAGE_EJECT_MEDIA,
                     IntPtr.Zero,
                     0,
@@ -306,7 +307,9 @@ namespace WPF_Explorer_Tree
                     IntPtr.Zero);
                 CloseHandle(handle);
 
-                return true;
+                if (ejected == 0)
+                    System.Windows.Forms.MessageBox.Show("Unable to eject drive " + driveLetter);
+                return ejected != 0;
             }
             catch (Exception ex)
             {
@@ -479,6 +482,8 @@ namespace WPF_Explorer_Tree
 
         private void OpenDirTree_Click(object sender, RoutedEventArgs e)
         {
+            if (string.IsNullOrWhiteSpace(SelectedDirPath))
+                return;
             Process.Start(SelectedDirPath);
         }
 

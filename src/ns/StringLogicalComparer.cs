@@ -13,7 +13,8 @@ namespace ns
             }
             else
             {
-                return -1;
+                // Nulls and other objects come first, as StringLogicalComparer orders null.
+                return StringLogicalComparer.Compare(x as string, y as string);
             }
         }
     }

@@ -33,6 +33,9 @@ namespace Tools.Tests
             Assert.Equal(new[] { null, "", "ab", "abc", "b" }, names);
             Assert.True(StringLogicalComparer.Compare("x", "") > 0);
             Assert.True(StringLogicalComparer.Compare("abc", "ab") > 0);
+            // NumericComparer orders nulls the same way, whichever side they are on.
+            Assert.Equal(new[] { null, null, "", "ab", "b" }, Sorted("b", null, "ab", null, ""));
+            Assert.True(new NumericComparer().Compare("a", null) > 0);
         }
     }
 }

@@ -114,6 +114,10 @@ namespace WpfTray.Tools.CopyBackup
                 checkBoxDeleteDirectories.IsEnabled = checkBoxDeleteFiles.IsEnabled;
                 btnOptions.IsEnabled = checkBoxDeleteDirectories.IsEnabled;
                 comboList.IsEnabled = btnOptions.IsEnabled;
+                // The button reads "Cancel" while a backup runs, that is while its controls are
+                // disabled.
+                if (IsEnabled)
+                    btnBackupNow.Content = "Backup Now";
             }));
         }
 
@@ -287,7 +291,7 @@ namespace WpfTray.Tools.CopyBackup
                             }
                             DeleteDirectories();
                         }
-                        else if (checkBoxDeleteFiles.IsChecked.Value)
+                        else if (checkBoxDeleteFiles.IsChecked.Value || checkBoxZip.IsChecked.Value)
                         {
                             UpdateMessage("start 1 with deleting files: " + GlobalToDir[globalProcessNumber], "red");
                             checkTextBoxes();
@@ -361,7 +365,6 @@ namespace WpfTray.Tools.CopyBackup
 
                     rtbRespond.Document.Blocks.Add(paragraph);
                     rtbRespond.ScrollToEnd();
-                    btnBackupNow.Content = "Backup Now";
                 }));
             }
             catch (Exception er)
@@ -374,7 +377,8 @@ namespace WpfTray.Tools.CopyBackup
         {
             try
             {
-                for (int i = 0; i < GlobalToDir.Count; i++)
+                // Files are deleted only when Delete Files is checked; the zip step below runs either way.
+                for (int i = 0; checkBoxDeleteFiles.IsChecked.Value && i < GlobalToDir.Count; i++)
                 {
                     if (!string.IsNullOrWhiteSpace(DelFile1))
                     {
@@ -393,9 +397,9 @@ namespace WpfTray.Tools.CopyBackup
 
                 progressDeleteFiles.Value = 100;
 
-                if (checkBoxZip.IsChecked.Value)
+                // Each copied directory is zipped, and encrypted, in turn.
+                for (globalProcessNumber = 0; checkBoxZip.IsChecked.Value && globalProcessNumber < GlobalToDir.Count; globalProcessNumber++)
                 {
-                    globalProcessNumber = 0;
                     addRemark = textBoxAddRemark.Text;
                     CultureInfo uiCulture;
                     uiCulture = CultureInfo.CreateSpecificCulture("en-US");
@@ -407,7 +411,6 @@ namespace WpfTray.Tools.CopyBackup
                     string file = file2zip;
 
                     System.IO.Compression.ZipFile.CreateFromDirectory(dir, file);
-                    globalProcessNumber = globalProcessNumber + 1;
                     progressZip.Value = 100;
                     enableDisableControls(true);
 
@@ -417,6 +420,9 @@ namespace WpfTray.Tools.CopyBackup
                         Encrypt3DES(file, storedPassword);
                     }
                 }
+                // The backup is over: a later Encrypt deletes nothing, and the controls are back.
+                isBtnBackupNow = false;
+                enableDisableControls(true);
             }
             catch (Exception er)
             {
@@ -636,14 +642,14 @@ namespace WpfTray.Tools.CopyBackup
                 this.progressEncrypt.Value = 100;
                 this.UpdateMessage("Finished Encrypting 3DES: " + System.IO.Path.GetFileName(filepath) + ".enf", "green");
 
-                // The backup's own clean-up, once, and only for the zip that backup made.
+                // The backup's own clean-up, only for the zip that backup just made of the directory
+                // at globalProcessNumber.
                 if (isBtnBackupNow && filepath == file2zip)
                 {
-                    isBtnBackupNow = false;
                     UpdateMessage("Deleting zip file (projects): " + file2zip, "red");
                     File.Delete(file2zip);
-                    UpdateMessage("Deleting TMP Directory: " + GlobalToDir[0], "red");
-                    System.IO.Directory.Delete(GlobalToDir[0], true);
+                    UpdateMessage("Deleting TMP Directory: " + GlobalToDir[globalProcessNumber], "red");
+                    System.IO.Directory.Delete(GlobalToDir[globalProcessNumber], true);
                 }
 
                 ProcessEventArgsCopyBackup eventHandler = new ProcessEventArgsCopyBackup();
@@ -704,6 +710,9 @@ namespace WpfTray.Tools.CopyBackup
                                 {
                                     decFileName = Encrypt3DES(newFileName, storedPassword);
                                 }));
+                                // A failed encryption (already reported) keeps the original.
+                                if (string.IsNullOrEmpty(decFileName))
+                                    return;
 
                                 File.Delete(fileName);
                                 File.Move(decFileName, fileName);
@@ -806,12 +815,14 @@ namespace WpfTray.Tools.CopyBackup
                     else
                     {
                         progressDeleteDirectories.Value = 100;
-                        if (checkBoxDeleteFiles.IsChecked.Value)
+                        if (checkBoxDeleteFiles.IsChecked.Value || checkBoxZip.IsChecked.Value)
                         {
                             UpdateMessage("start 2 with deleting files: ", "red");
                             checkTextBoxes();
                             prepareDeleteFiles();
                         }
+                        else
+                            enableDisableControls(true);
                     }
                 }
             }
@@ -1106,7 +1117,7 @@ namespace WpfTray.Tools.CopyBackup
                             Fs.Close();
 
                         }
-                        Fs = new System.IO.FileStream(mergedFileName, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write);
+                        Fs = new System.IO.FileStream(mergedFileName, System.IO.FileMode.Create, System.IO.FileAccess.Write);
                     }
                     int ReadByte = 0;
 

@@ -597,6 +597,11 @@ namespace WpfTray.Tools.FileSearch
 
         private void menuOpenDir_Click(object sender, RoutedEventArgs e)
         {
+            if (String.IsNullOrWhiteSpace(selectedPathGridView))
+            {
+                MessageBox.Show("Path Is Empty", "Orphan File");
+                return;
+            }
             Process.Start(Path.GetDirectoryName(selectedPathGridView));
         }
 
@@ -615,12 +620,16 @@ namespace WpfTray.Tools.FileSearch
                     btnCheckAll.Content = "Check All";
                 }
 
-                foreach (var item in SearchResultObservCollection) item.IsSelected = isCheckd;
+                // The collection shown is the one checked: the duplicates-only one while the clean
+                // button is GreenYellow, as btnDeleteAllChecked_Click picks it.
+                ObservableCollection<SearchResults> shown = (btnCleanSingleFiles.Background as SolidColorBrush)?.Color == Colors.GreenYellow
+                    ? SearchResultObservCollectionNoSingles : SearchResultObservCollection;
+                foreach (var item in shown) item.IsSelected = isCheckd;
                 // The ItemsSource is reset and reassigned so the rows are redrawn with the new
                 // IsSelected values.
                 listViewResults.ItemsSource = null;
                 listViewResults.Items.Clear();
-                listViewResults.ItemsSource = SearchResultObservCollection;
+                listViewResults.ItemsSource = shown;
 
                 // Only rows the grid has generated containers for get updated. ContainerFromIndex
                 // returns null for virtualized rows, which are skipped here.
@@ -781,6 +790,11 @@ namespace WpfTray.Tools.FileSearch
 
         private void contextOpenDirectory_Click(object sender, RoutedEventArgs e)
         {
+            if (String.IsNullOrWhiteSpace(selectedPathListView))
+            {
+                MessageBox.Show("Path Is Empty", "Orphan File");
+                return;
+            }
             Process.Start(Path.GetDirectoryName(selectedPathListView));
         }
 

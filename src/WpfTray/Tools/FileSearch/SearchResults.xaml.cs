@@ -4,7 +4,7 @@ using System.IO;
 
 namespace WpfTray.Tools.FileSearch
 {
-    internal class SearchResults
+    internal class SearchResults : INotifyPropertyChanged
     {
         public string FileName { get; set; }
         public string Path { get; set; }

@@ -98,8 +98,9 @@ namespace WpfTray.Tools.Core.CopyBackup
             // The name and destination are stored untrimmed, although they were checked trimmed.
             bs.BackupName = tbBackupName.Text;
             bs.BackupToDirectory = tbBackupTo.Text;
-            // The stored list is replaced by the list box contents in their shown order.
-            bs.BackupDirectories.Clear();
+            // The stored list, which may be null, is replaced by the list box contents in their
+            // shown order.
+            bs.BackupDirectories = new System.Collections.Generic.List<string>();
             foreach (string item in listBoxDirectories.Items)
             {
                 bs.BackupDirectories.Add(item);
