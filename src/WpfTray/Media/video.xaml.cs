@@ -289,14 +289,14 @@ namespace WpfTray.Media
             }
         }
 
-        private void InitializePropertyValues()
+        private async void InitializePropertyValues()
         {
             mePlayer.Volume = (double)volumeSlider.Value;
             mePlayer.SpeedRatio = (double)speedRatioSlider.Value;
             mePlayer.MediaEnded += mePlayer_MediaEnded;
-            // Blocks the UI thread for four seconds so NaturalVideoWidth and NaturalVideoHeight
-            // are known before the window is sized.
-            System.Threading.Thread.Sleep(4000);
+            // Waits four seconds, without blocking the UI thread, so the media opens and
+            // NaturalVideoWidth and NaturalVideoHeight are known before the window is sized.
+            await Task.Delay(4000);
             if (mePlayer != null)
             {
                 checkTextLength();
@@ -330,7 +330,9 @@ namespace WpfTray.Media
 
         private void Element_MediaOpened(object sender, EventArgs e)
         {
-            // Throws InvalidOperationException when the media has no duration (HasTimeSpan false).
+            // Media with no known duration (HasTimeSpan false) keeps the slider as it is.
+            if (!mePlayer.NaturalDuration.HasTimeSpan)
+                return;
             int SliderValue = System.Convert.ToInt32(mePlayer.NaturalDuration.TimeSpan.TotalSeconds);
             timelineSlider.Maximum = SliderValue;
         }

@@ -70,12 +70,14 @@ namespace WpfTray.Tools
             }
             catch (Exception ex)
             {
-               // Only errors whose text contains "element not found" are reported; any other
-               // exception is swallowed.
+               // "element not found" (no playback device) gets its own message; any other error is
+               // reported as it is.
                if(ex.ToString().ToLower().Contains("element not found"))
                 {
                     global::Tools.Core.WpfWindow.ShowCrashReport("Please check you Sound card", "Error bb7");
                 }
+                else
+                    global::Tools.Core.WpfWindow.ShowCrashReport(ex.ToString(), "Error bb8");
               
             }
         }

@@ -122,6 +122,8 @@ namespace WpfTray.Tools
 
             progressBarWaterMark.Value = 0;
             progressBarResize.Value = 0;
+            // Set again below for a watermarked run; a resize-only run reads the chosen folder.
+            isWaterMarked = false;
 
             // With watermarking on, resizing is started from the watermark completion handler
             // instead, so the two workers never run at once.
@@ -177,8 +179,11 @@ namespace WpfTray.Tools
                         Title = path;
                     }));
                    
-                    // Text is drawn on a copy, so the loaded image itself is not altered.
-                    waterMarkImage(new Bitmap(img), waterMarkString, path);
+                    // Text is drawn on a copy, so the loaded image itself is not altered. Both are
+                    // released, so the source file is not kept locked.
+                    using (Bitmap copy = new Bitmap(img))
+                        waterMarkImage(copy, waterMarkString, path);
+                    img.Dispose();
                     GC.Collect();
                     // Whole-percent progress, e.g. 3 of 8 files gives 37.5, rounded to 38.
                     int progress = Convert.ToInt32(((double)count / (double)total) * 100);
@@ -268,7 +273,10 @@ namespace WpfTray.Tools
                     {
                         count++;
                         img = System.Drawing.Image.FromFile(pathToFile);
-                        img = resizeImage(img, newPath2, new System.Drawing.Size(MyWidth * Percentage / 100, MyHeight * Percentage / 100));
+                        System.Drawing.Image resized = resizeImage(img, newPath2, new System.Drawing.Size(MyWidth * Percentage / 100, MyHeight * Percentage / 100));
+                        // The loaded image and the resized copy are released, so no file stays locked.
+                        img.Dispose();
+                        resized?.Dispose();
                         GC.Collect();
                         int progress = Convert.ToInt32(((double)count / (double)total) * 100);
                         (sender as BackgroundWorker).ReportProgress(progress);
@@ -373,9 +381,8 @@ namespace WpfTray.Tools
                 Graphics imgGraphics = Graphics.FromImage(imgBmp);
 
                 // Font size shrinks as the text grows, e.g. width 1400 with 10 characters gives
-                // 2800 / 70 = 40. An empty title divides by zero; the catch below reports it and
-                // no file is written for that image.
-                int sizeFont = imgBmp.Width * 2 / (waterMark.Length * 7);
+                // 2800 / 70 = 40. With an empty title the site text sets the size.
+                int sizeFont = imgBmp.Width * 2 / ((waterMark.Length > 0 ? waterMark.Length : waterMarkSite.Length) * 7);
 
                 System.Drawing.Font newFont = new System.Drawing.Font("Arial", sizeFont);
 

@@ -44,9 +44,11 @@ namespace WpfTray.Tools
                     sliderBrightness.TickFrequency = 1;
                     // The slider range is 0 to Count - 1, one position per level.
                     sliderBrightness.Maximum = bLevels.Count() - 1;
+                    // The slider starts on the level nearest the current brightness percentage.
                     // Assigning Value raises ValueChanged when it differs, which writes brightness
                     // back.
-                    sliderBrightness.Value = GetBrightness();
+                    int current = GetBrightness();
+                    sliderBrightness.Value = Array.IndexOf(bLevels, bLevels.OrderBy(level => Math.Abs(level - current)).First());
                 }
             }
             catch(Exception ex)

@@ -312,7 +312,7 @@ namespace WpfTray.Tools.HW
                         {
                             strArray[intNetworks, 3] = strLine.Substring(strLine.IndexOf(":") + 1);
                         }
-                        else if (strLine.IndexOf("Radio Type") > 0)
+                        else if (strLine.IndexOf("Radio Type", StringComparison.OrdinalIgnoreCase) > 0)
                         {
                             strArray[intNetworks, 6] = strLine.Substring(strLine.IndexOf(":") + 1);
                         }
@@ -322,7 +322,7 @@ namespace WpfTray.Tools.HW
                         }
                         else
                         {
-                            if (strLine.IndexOf("Basic Rates") > 0)
+                            if (strLine.IndexOf("Basic Rates", StringComparison.OrdinalIgnoreCase) > 0)
                             {
                                 // Keeps the ":" so that an empty value can be recognised as
                                 // exactly ":".
@@ -349,7 +349,7 @@ namespace WpfTray.Tools.HW
                             }
                             // Not else-if: when "Other Rates" is present it overwrites the basic
                             // rate, so Speed shows the last rate listed.
-                            if (strLine.IndexOf("Other Rates") > 0)
+                            if (strLine.IndexOf("Other Rates", StringComparison.OrdinalIgnoreCase) > 0)
                             {
                                 strArray[intNetworks, 8] = strLine.Substring(strLine.IndexOf(":"));
                                 if (strArray[intNetworks, 8] == ":")
@@ -503,16 +503,16 @@ namespace WpfTray.Tools.HW
                     CreateNoWindow = true,
                     FileName = "netsh",
                     Arguments = "interface set interface name=\"Wi-Fi\" admin=ENABLED",
+                    // Only the shell asks for elevation (the runas verb), and its output cannot be
+                    // redirected, so netsh's exit code is shown.
                     Verb = "runas",
-                    RedirectStandardOutput = true,
-                    UseShellExecute = false,
+                    UseShellExecute = true,
                 }
                 };
                 process.Start();
-                string strOutput = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
 
-                MessageBox.Show(strOutput);
+                MessageBox.Show("netsh exit code: " + process.ExitCode);
 
             }
             catch (Exception ex)

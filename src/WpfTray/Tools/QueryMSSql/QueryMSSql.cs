@@ -167,7 +167,7 @@ namespace WpfTray.Tools.QueryMSSql
         }
         /// <summary>
         /// Runs the selected text, or the whole editor when nothing is selected, against the server
-        /// in cns. Returns an empty DataSet if an exception is caught.
+        /// in cns. Returns an empty DataSet, with the error in err, if an exception is caught.
         /// </summary>
         private System.Data.DataSet RunQuery()
         {
@@ -194,6 +194,7 @@ namespace WpfTray.Tools.QueryMSSql
                   }
                   catch (Exception ex)
                   {
+                      err = "Error nh8: " + ex.ToString();
                       runErrorStatusBar("Error nh8: " + ex.ToString(), Brushes.Red);
                   }
                   return;

@@ -27,13 +27,16 @@ namespace WpfTray.Tools.QueryMySQL
             fullConnString = tbConnectionString.Text + passwordBox.Password;
 
         }
+        /// <summary>The statements that return a result set, each the start of such a command.</summary>
+        const string ReturnResultQueryStatements = "select,show,describe,desc,explain";
+
         /// <summary>
-        /// Splits the editor text on commas into lowercased, trimmed pieces. Empty pieces are
-        /// dropped; for example "select a, b" gives "select a" and "b".
+        /// Splits ReturnResultQueryStatements on commas into lowercased, trimmed pieces. Empty
+        /// pieces are dropped.
         /// </summary>
         private string[] GetReturnResultQueryStatement()
         {
-            string[] queries = tbCommands.Text.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] queries = ReturnResultQueryStatements.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             for (int i = 0; i < queries.Length; i++)
             {
                 queries[i] = queries[i].ToLower().Trim();
@@ -43,9 +46,8 @@ namespace WpfTray.Tools.QueryMySQL
 
         private void btnExecuteQuery_Click(object sender, RoutedEventArgs e)
         {
-            // Lowercased but not trimmed, while the pieces are trimmed. The first piece therefore
-            // matches whenever the text has no leading whitespace.
-            string cmd = tbCommands.Text.ToLower();
+            // Lowercased and without leading whitespace, as the pieces are.
+            string cmd = tbCommands.Text.ToLower().TrimStart();
             foreach (var query in GetReturnResultQueryStatement())
             {
                 // Any prefix match routes the text to Select, which fills a grid. Otherwise it

@@ -137,7 +137,8 @@ namespace Tools.Core.Notepad.Controls
                     // so its column shows 0.
                     text = this.textBoxMain.GetLineText(this.lineNum).Replace(Environment.NewLine, string.Empty);
                 }
-                num2 = this.textBoxMain.GetCharacterIndexFromLineIndex(this.lineNum);
+                // Before the lines are laid out the line index is -1, and the line starts at 0.
+                num2 = this.lineNum >= 0 ? this.textBoxMain.GetCharacterIndexFromLineIndex(this.lineNum) : 0;
                 if (!this.isPaste)
                 {
                     if (this.oldLineNum != this.lineNum && num3 == num2)
