@@ -282,9 +282,9 @@ namespace WellaDor
         {
             try
             {
-                // The local file opened is the one given to the constructor; the remote name is
-                // that file's name without its directory.
-                FileInfo fileInf = new FileInfo(filename);
+                // The local file opened is the one given here; the remote name is that file's name
+                // without its directory.
+                FileInfo fileInf = new FileInfo(fileName);
                 reqFTP = (FtpWebRequest)FtpWebRequest.Create(new Uri("ftp://" + FtpServerIP +
                                               "/" + fileInf.Name));
                 InitialiseFTP();
@@ -315,7 +315,7 @@ namespace WellaDor
                     {
                         SendingProgressEventArgs _ee = new SendingProgressEventArgs();
                         _ee.ActualPercentage = (int)percent;
-                        _ee._fileName = filename;
+                        _ee._fileName = fileName;
                         FtpProgress(this, _ee);
                     }
                 }
@@ -326,12 +326,12 @@ namespace WellaDor
 
                 if (UploadThreadEvent != null)
                 {
-                    // Completion handlers receive the name passed to this method, while progress
-                    // events carry the constructor's file name.
+                    // Completion handlers, like progress events, receive the name passed to this
+                    // method.
                     UploadThreadEvent(fileName);
                 }
 
-                return "uploaded ok:" + filename;
+                return "uploaded ok:" + fileName;
             }
             catch (Exception ex)
             {
@@ -343,18 +343,21 @@ namespace WellaDor
         /*Download file*/
         public string Download(string filePath, string fileName)
         {
+            // Declared here so that a failed download still closes them.
+            FileStream outputStream = null;
+            FtpWebResponse response = null;
             try
             {
                 // Uses a separate SIZE request first; reqFTP is replaced right after, so the two
                 // requests do not share state.
                 long size = GetFileSize(fileName);
                 // FileMode.Create replaces any existing local file of that name.
-                FileStream outputStream = new FileStream(filePath + "\\" + fileName, FileMode.Create);
+                outputStream = new FileStream(filePath + "\\" + fileName, FileMode.Create);
                 reqFTP = (FtpWebRequest)FtpWebRequest.Create(new Uri("ftp://" + FtpServerIP + "/" + fileName));
                 InitialiseFTP();
                 reqFTP.Method = WebRequestMethods.Ftp.DownloadFile;
 
-                FtpWebResponse response = (FtpWebResponse)reqFTP.GetResponse();
+                response = (FtpWebResponse)reqFTP.GetResponse();
                 Stream ftpStream = response.GetResponseStream();
                 int bufferSize = 2048;
                 int readCount;
@@ -370,8 +373,8 @@ namespace WellaDor
                     readCount = ftpStream.Read(buffer, 0, bufferSize);
 
                     // With size 10000 and 2048 bytes counted, this gives 20.48, which is reported
-                    // as 20.
-                    percent = (totalReaded / size) * 100;
+                    // as 20. An unknown size (0) reports 0.
+                    percent = size > 0 ? (totalReaded / size) * 100 : 0;
 
 
                     if (FtpProgressDownload != null)
@@ -397,6 +400,8 @@ namespace WellaDor
             }
             catch (Exception ex)
             {
+                outputStream?.Close();
+                response?.Close();
                 return (fileName + "<---Error ttr:" + ex.ToString());
             }
         }//downloadFi

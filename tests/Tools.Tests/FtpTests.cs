@@ -20,10 +20,12 @@ namespace Tools.Tests
         readonly Process ftpd;
 
         // pyftpdlib refuses SIZE in ASCII mode, the mode FtpWebRequest leaves SIZE in; IIS answers
-        // it in either mode, and so does the test's server.
-        const string ftpdScript = @"import runpy, pyftpdlib.handlers as h
+        // it in either mode, and so does the test's server, except for files named unsized*.
+        const string ftpdScript = @"import os, runpy, pyftpdlib.handlers as h
 size = h.FTPHandler.ftp_SIZE
 def ftp_SIZE(self, path):
+    if os.path.basename(path).startswith('unsized'):
+        return size(self, path)
     kept, self._current_type = self._current_type, 'i'
     try:
         size(self, path)
@@ -109,6 +111,20 @@ runpy.run_module('pyftpdlib', run_name='__main__')
             Assert.Equal(100, progress.Last());
             Assert.Equal(content, File.ReadAllBytes(downloadPath + "\\data.bin"));
 
+            // Upload sends the file it is given, and a download whose size is unknown reports no
+            // percentage outside 0-100.
+            string other = Path.Combine(local, "unsized.bin");
+            File.WriteAllBytes(other, content);
+            Assert.StartsWith("uploaded ok:", Client(source).Upload(other));
+            Assert.Equal(content, File.ReadAllBytes(Path.Combine(shared, "unsized.bin")));
+            progress.Clear();
+            downloader = Client("unsized.bin");
+            downloader.FtpProgressDownload += (sender, e) => progress.Add(e.ActualPercentage);
+            Assert.StartsWith("downloaded ok:", downloader.Download(downloadPath, "unsized.bin"));
+            Assert.NotEmpty(progress);
+            Assert.All(progress, percent => Assert.InRange(percent, 0, 100));
+            Assert.True(Client().DeleteFtpFile("unsized.bin", true) == "file deleted");
+
             Assert.Equal("rename made", Client().Rename("data.bin", "renamed.bin"));
             Assert.Equal("directory made", Client().MakeDir("folder"));
             Assert.Equal(new[] { "folder", "renamed.bin" }, Client().GetFilesDetailList(false).OrderBy(n => n));
@@ -119,12 +135,16 @@ runpy.run_module('pyftpdlib', run_name='__main__')
         }
 
         [Fact]
-        public void FailedLoginComesBackAsText()
+        public void FailuresComeBackAsTextAndLeaveNoFileOpen()
         {
             string[] listing = Client(password: "wrong").GetFilesDetailList(false);
             Assert.Single(listing);
             Assert.Contains("530", listing[0]);
             Assert.StartsWith("Error kk9:", Client(password: "wrong").Rename("a", "b"));
+
+            // A failed download closes the local file it had created.
+            Assert.StartsWith("missing.bin<---Error", Client("missing.bin").Download(local, "missing.bin"));
+            using (new FileStream(local + "\\missing.bin", FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
         }
     }
 }

@@ -198,15 +198,13 @@ namespace Tools.Network.SFTP
                         string[] Items = path.Split(splitChar, StringSplitOptions.RemoveEmptyEntries);
                         string[] filedata = {Items[2], Items[1], Items[0]};
 
-                        // The name is taken at a fixed offset of 31 characters past the first
-                        // space. For example, if the first space is at index 8, the name starts at
-                        // index 40. This works only while the server pads its columns to that
-                        // width.
-                        string filename = path.Substring(path.IndexOf(' ') + 31);
+                        // The name is the rest of the line after the third column (the size or
+                        // <DIR>), whatever the server's padding; spaces inside the name stay.
+                        string filename = path.Substring(path.IndexOf(Items[2], path.IndexOf(Items[1]) + Items[1].Length) + Items[2].Length).TrimStart();
 
                         if (isCalcR && Items[2] != "<DIR>")
                         {
-                            dirBiteCounter = dirBiteCounter + Convert.ToInt32(Items[2]);
+                            dirBiteCounter = dirBiteCounter + Convert.ToInt64(Items[2]);
                         }
                         
 
@@ -301,7 +299,7 @@ namespace Tools.Network.SFTP
         /// </summary>
         private void listViewRemote_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            if (listViewRemote.Items.Count < 1)
+            if (listViewRemote.Items.Count < 1 || listViewRemote.SelectedValue == null)
                 return;
 
             if (listViewRemote.SelectedValue.ToString().Contains("<DIR>"))
@@ -324,9 +322,10 @@ namespace Tools.Network.SFTP
             dirPath = txtServerIP.Text.TrimEnd();
 
 
-            // This returns null when the path is at a root, and the Replace call on the next line
-            // then throws.
+            // This returns null when the path is at a root, which has no folder above it.
             string parentDirectory = Path.GetDirectoryName(dirPath);
+            if (parentDirectory == null)
+                return;
             parentDirectory = parentDirectory.Replace("\\", "/");
             txtServerIP.Text = parentDirectory;
 
@@ -390,7 +389,7 @@ namespace Tools.Network.SFTP
 
         /// <summary>
         /// Moves the selected local items into the queue as Uploading. It then starts one worker
-        /// for every queued item still marked Uploading.
+        /// for each of them.
         /// </summary>
         private void menuUpload_Click(object sender, RoutedEventArgs e)
         {
@@ -400,6 +399,8 @@ namespace Tools.Network.SFTP
 
                 if (items.Count == 0)
                     return;
+                // Only the items queued by this click get a worker; earlier ones already have one.
+                ftpFile[] added = items.Cast<ftpFile>().ToArray();
 
                 // The selection comes from the view, but removing items from itemsLocal does not
                 // change that collection. Enumeration finishes before any Refresh runs.
@@ -415,9 +416,7 @@ namespace Tools.Network.SFTP
                 listViewLocal.Items.Refresh();
                 listViewQueue.Items.Refresh();
 
-                // Items already queued and not yet finished are still marked Uploading, so a
-                // second upload click starts them again.
-                foreach (var item in itemsQueue)
+                foreach (var item in added)
                 {
                     if (item.DoingWhat == ftpFile.ProcedureType.Uploading)
                     {
@@ -458,25 +457,26 @@ namespace Tools.Network.SFTP
 
                 updateProgress("Finished uploading: " + filePath);
 
-                ArrayList arr = new ArrayList();
-
-                // Items are matched by whether the returned path contains the item name. For
-                // example, "a.txt" also matches "data.txt", so several items can move at once.
-                foreach (var item in itemsQueue)
-                {
-                    if (filePath.Contains(item.Name))
-                        arr.Add(item);
-                }
-
-                foreach (var item in arr)
-                {
-                    itemsQueue.Remove(item as ftpFile);
-                    (item as ftpFile).DoingWhat = ftpFile.ProcedureType.Upload_Finished;
-                    itemsFinished.Add(item as ftpFile);
-                }
-
+                // The queue lists are changed on the UI thread, which also reads and changes them.
                 Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new ThreadStart(delegate
                 {
+                    ArrayList arr = new ArrayList();
+
+                    // Items are matched by whether the returned path contains the item name. For
+                    // example, "a.txt" also matches "data.txt", so several items can move at once.
+                    foreach (var item in itemsQueue)
+                    {
+                        if (filePath.Contains(item.Name))
+                            arr.Add(item);
+                    }
+
+                    foreach (var item in arr)
+                    {
+                        itemsQueue.Remove(item as ftpFile);
+                        (item as ftpFile).DoingWhat = ftpFile.ProcedureType.Upload_Finished;
+                        itemsFinished.Add(item as ftpFile);
+                    }
+
                     listViewQueue.ItemsSource = itemsQueue;
                     listViewFinished.ItemsSource = itemsFinished;
                     listViewQueue.Items.Refresh();
@@ -540,6 +540,8 @@ namespace Tools.Network.SFTP
             }
             catch (Exception ex)
             {
+                // The transfer never started, so its callback will not release the slot.
+                semaphore.Release();
                 WpfWindow.ShowCrashReport(ex.ToString(), "Error du5:");
             }
         }
@@ -558,6 +560,8 @@ namespace Tools.Network.SFTP
 
                 if (items.Count == 0)
                     return;
+                // Only the items queued by this click get a worker; earlier ones already have one.
+                ftpFile[] added = items.Cast<ftpFile>().ToArray();
 
                 foreach (ftpFile item in items)
                 {
@@ -569,7 +573,7 @@ namespace Tools.Network.SFTP
 
                 listViewQueue.Items.Refresh();
 
-                foreach (var item in itemsQueue)
+                foreach (var item in added)
                 {
                     if (item.DoingWhat == ftpFile.ProcedureType.Downloading)
                     {
@@ -611,6 +615,8 @@ namespace Tools.Network.SFTP
             }
             catch (Exception ex)
             {
+                // The transfer never started, so its callback will not release the slot.
+                semaphore.Release();
                 WpfWindow.ShowCrashReport(ex.ToString(), "Error do5:");
             }
         }
@@ -633,23 +639,24 @@ namespace Tools.Network.SFTP
 
                 updateProgress("Finished downloading: " + filePath);
 
-                ArrayList arr = new ArrayList();
-
-                foreach (var item in itemsQueue)
-                {
-                    if (filePath.Contains(item.Name))
-                        arr.Add(item);
-                }
-
-                foreach (var item in arr)
-                {
-                    itemsQueue.Remove(item as ftpFile);
-                    (item as ftpFile).DoingWhat = ftpFile.ProcedureType.Download_Finished;
-                    itemsFinished.Add(item as ftpFile);
-                }
-
+                // The queue lists are changed on the UI thread, which also reads and changes them.
                 Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new ThreadStart(delegate
                 {
+                    ArrayList arr = new ArrayList();
+
+                    foreach (var item in itemsQueue)
+                    {
+                        if (filePath.Contains(item.Name))
+                            arr.Add(item);
+                    }
+
+                    foreach (var item in arr)
+                    {
+                        itemsQueue.Remove(item as ftpFile);
+                        (item as ftpFile).DoingWhat = ftpFile.ProcedureType.Download_Finished;
+                        itemsFinished.Add(item as ftpFile);
+                    }
+
                     listViewQueue.ItemsSource = itemsQueue;
                     listViewFinished.ItemsSource = itemsFinished;
                     listViewQueue.Items.Refresh();
@@ -715,6 +722,8 @@ namespace Tools.Network.SFTP
 
         private void menuOpenDownloadDir_Click(object sender, RoutedEventArgs e)
         {
+            // Downloads create the folder; before any download it is made here, empty.
+            Directory.CreateDirectory(downloadPath);
             Process.Start(downloadPath);
         }
 
