@@ -16,7 +16,9 @@ namespace Tools.Network
             try
             {
                 UserConfig.Load();
-                var mail = new MailMessage();
+                // The message (with its attachment) and the client are disposed when SendMail ends,
+                // sent or not, so the attached file is not left open.
+                using var mail = new MailMessage();
                 // MailAddressCollection.Add accepts a comma-separated list, and it throws on an
                 // empty or malformed address.
                 mail.To.Add(TO);
@@ -34,7 +36,7 @@ namespace Tools.Network
                 }
                 // Timeout is in milliseconds, so 2000000000 is about 23 days. In practice Send
                 // waits until the server responds or the connection fails.
-                var smtp = new SmtpClient
+                using var smtp = new SmtpClient
                 {
                     Host = UserConfig.Data.smtpHost,
                     Port = 25,

@@ -47,6 +47,9 @@ namespace Tools.surveillance
         /// </summary>
         private EndpointVolume ClassEndpoint = new EndpointVolume();
 
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         [DllImport("user32.dll")]
         private static extern bool SetWindowPos(
             IntPtr hWnd,
@@ -250,6 +253,9 @@ namespace Tools.surveillance
                 // The image is written to disk and then reloaded through BitmapFromUri so the
                 // Image control shows the new file.
                 bmp.Save(filePathFullWeb, ImageFormat.Png);
+                // Each capture releases its bitmap and drawing surface once saved.
+                g.Dispose();
+                bmp.Dispose();
                 var uriSource = new Uri(filePathFullWeb, UriKind.Relative);
                 imgCloneWeb.Source = BitmapFromUri(uriSource);
             }
@@ -306,6 +312,8 @@ namespace Tools.surveillance
                 );
 
             bmp.Save(filePathCropped, ImageFormat.Png);
+            g.Dispose();
+            bmp.Dispose();
             var uriSource = new Uri(filePathCropped, UriKind.Relative);
             imgMainCropped.Source = BitmapFromUri(uriSource);
         }
@@ -332,6 +340,8 @@ namespace Tools.surveillance
             );
 
             bmp.Save(filePathSample, ImageFormat.Png);
+            g.Dispose();
+            bmp.Dispose();
             var uriSource = new Uri(filePathSample, UriKind.Relative);
             imgSampledSaved.Source = BitmapFromUri(uriSource);
         }
@@ -379,7 +389,16 @@ namespace Tools.surveillance
         {
             if (bitmap == null) throw new System.ArgumentNullException("bitmap");
 
-            return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(bitmap.GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+            // The GDI bitmap is copied into the BitmapSource, then freed.
+            IntPtr hBitmap = bitmap.GetHbitmap();
+            try
+            {
+                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+            }
         }
 
         /// <summary>

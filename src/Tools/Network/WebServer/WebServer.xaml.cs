@@ -95,6 +95,12 @@ namespace Tools.Network.WebServer
         }
 
 
+        // Closing the window stops the listener: the port is free again and startlistener ends.
+        void Window_Closed(object sender, EventArgs e)
+        {
+            listener?.Close();
+        }
+
         private void write2rtb(string txt)
         {
             // write message to richtextBox
@@ -167,8 +173,8 @@ namespace Tools.Network.WebServer
                 res.ContentEncoding = Encoding.UTF8;
                 res.ContentLength64 = data_text.LongLength;
 
-                // write out to the response stream (asynchronously), then close it
-                res.OutputStream.WriteAsync(data_text, 0, data_text.Length);
+                // write out to the response stream, then close it once the page is written
+                res.OutputStream.Write(data_text, 0, data_text.Length);
                 res.Close();
             }
             catch (Exception ex)

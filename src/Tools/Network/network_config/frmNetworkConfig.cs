@@ -454,6 +454,8 @@ namespace Tools.Network.network_config
             catch (Exception ex)
             {
                 WpfWindow.ShowCrashReport(ex.ToString(), "Error hvo");
+                // No rates: the completion handler sends nothing.
+                e.Cancel = true;
             }
         }
         public void BgwCurrencyConverter_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -464,6 +466,7 @@ namespace Tools.Network.network_config
                 // run is not treated as a button press. Only a timer run goes on to send the
                 // message to the phone list.
                 if (isButtonPressedCurrency) { isButtonPressedCurrency = false; return; }
+                if (e.Cancelled) { return; }
 
                 sendToNumbers();
 
@@ -574,14 +577,14 @@ namespace Tools.Network.network_config
                 // the timer for the next day.
                 timerCurrencyWhatsup.Stop();
                 // Elapsed runs on a thread-pool thread, so the checkbox reads and the button
-                // handlers are marshalled to the dispatcher. The weather request is queued before
-                // the currency request so that the forecast normally comes first in the sent text.
-                this.Dispatcher?.BeginInvoke((Action)delegate
+                // handlers are marshalled to the dispatcher. The forecast is awaited before the
+                // currency request starts, so it is in the sent text, ahead of the rates.
+                this.Dispatcher?.BeginInvoke((Action)(async () =>
                  {
                      displayCurrencyWithWeather = "";
-                     if (checkBoxGetWeather.IsChecked ?? false) { btnGetWeather_Click(null, null); }
+                     if (checkBoxGetWeather.IsChecked ?? false) { await testWeather(); }
                      if (checkBoxPhoneListSendCurrency.IsChecked ?? false) { btnCurrencyConverter_Click(null, null); }
-                 });
+                 }));
 
                 // This re-arms the timer for the same time tomorrow, which keeps the job running
                 // once a day.

@@ -89,36 +89,44 @@ namespace Tools.Network.network_info
                 WpfWindow.ShowCrashReport(ex.ToString(), "Error ib7");
             }
         }
-        public void SetIP(string ipAddress, string subnetMask, string gateway)
+        public void SetIP(string nic, string ipAddress, string subnetMask, string gateway)
         {
             try
             {
-                WpfWindow.ShowCrashReport(ipAddress + "  " + subnetMask + "  " + gateway, "getting");
                 using (ManagementClass networkConfigMng = new ManagementClass("Win32_NetworkAdapterConfiguration"))
                 {
                     using (ManagementObjectCollection networkConfigs = networkConfigMng.GetInstances())
                     {
-                        WpfWindow.ShowCrashReport(networkConfigs.Count.ToString() + "  " + networkConfigs.ToString(), "");
-                        // Every adapter with IPEnabled true is changed, not one named adapter, so
-                        // the same address is applied to all active adapters.
-                        foreach (ManagementObject managementObject in networkConfigs.Cast<ManagementObject>().Where(managementObject => (bool)managementObject["IPEnabled"]))
+                        // Only the adapter whose Caption equals nic is changed, as in
+                        // SetNameservers, so no other adapter gets the same address.
+                        foreach (ManagementObject managementObject in networkConfigs.Cast<ManagementObject>().Where(managementObject => (bool)managementObject["IPEnabled"] && managementObject["Caption"].Equals(nic)))
                         {
                             using (ManagementBaseObject newIP = managementObject.GetMethodParameters("EnableStatic"))
                             {
                                 // Set new IP address and subnet if needed
                                 if ((!String.IsNullOrEmpty(ipAddress)) || (!String.IsNullOrEmpty(subnetMask)))
                                 {
+                                    // EnableStatic needs both: a missing address or mask keeps the
+                                    // adapter's current first one.
                                     if (!String.IsNullOrEmpty(ipAddress))
                                     {
                                         newIP["IPAddress"] = new string[] { ipAddress };
                                     }
+                                    else
+                                        newIP["IPAddress"] = new string[] { ((string[])managementObject["IPAddress"])[0] };
 
                                     if (!String.IsNullOrEmpty(subnetMask))
                                     {
                                         newIP["SubnetMask"] = new string[] { subnetMask };
                                     }
+                                    else
+                                        newIP["SubnetMask"] = new string[] { ((string[])managementObject["IPSubnet"])[0] };
 
-                                    managementObject.InvokeMethod("EnableStatic", newIP, null);
+                                    // WMI reports a refusal in ReturnValue (0 done, 1 done after a
+                                    // restart); it is reported below like any other error.
+                                    uint status = (uint)managementObject.InvokeMethod("EnableStatic", newIP, null)["ReturnValue"];
+                                    if (status > 1)
+                                        throw new InvalidOperationException("EnableStatic returned " + status);
                                 }
 
                                 // Set mew geteway address if needed
@@ -133,7 +141,9 @@ namespace Tools.Network.network_info
                                         // element to keep them the same length.
                                         newGateway["GatewayCostMetric"] = new int[] { 1 };
 
-                                        managementObject.InvokeMethod("SetGateways", newGateway, null);
+                                        uint status = (uint)managementObject.InvokeMethod("SetGateways", newGateway, null)["ReturnValue"];
+                                        if (status > 1)
+                                            throw new InvalidOperationException("SetGateways returned " + status);
                                     }
                                 }
                             }

@@ -245,13 +245,22 @@ namespace Tools.Network.translator
           
             if (  !String.IsNullOrEmpty(textBoxSource.Text))
             {
-                textBoxSource.Text = Regex.Unescape(textBoxSource.Text);
+                // A phrase that is not valid escaped text, such as a file path, stays as given.
+                try { textBoxSource.Text = Regex.Unescape(textBoxSource.Text); }
+                catch (ArgumentException) { }
             }
         }
 
         private void btnConvertUNICODE_Click(object sender, RoutedEventArgs e)
         {
-            textBoxSource.Text = Regex.Unescape(textBoxSource.Text);
+            try
+            {
+                textBoxSource.Text = Regex.Unescape(textBoxSource.Text);
+            }
+            catch (ArgumentException ex)
+            {
+                Core.WpfWindow.ShowCrashReport(ex.Message, "Error 98v");
+            }
         }
 
         private void btnShowGet_Click(object sender, RoutedEventArgs e)
