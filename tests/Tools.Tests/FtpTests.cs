@@ -123,7 +123,7 @@ runpy.run_module('pyftpdlib', run_name='__main__')
             Assert.StartsWith("downloaded ok:", downloader.Download(downloadPath, "unsized.bin"));
             Assert.NotEmpty(progress);
             Assert.All(progress, percent => Assert.InRange(percent, 0, 100));
-            Assert.True(Client().DeleteFtpFile("unsized.bin", true) == "file deleted");
+            Assert.Equal("file deleted", Client().DeleteFtpFile("unsized.bin", true));
 
             Assert.Equal("rename made", Client().Rename("data.bin", "renamed.bin"));
             Assert.Equal("directory made", Client().MakeDir("folder"));
