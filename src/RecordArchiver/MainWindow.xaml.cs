@@ -55,7 +55,7 @@ public partial class MainWindow : Window
 
         string DBpath;
 
-        byte[] Stream;
+        byte[] recordBytes;
 
         int iTimeCounter = 0;
         TimeSpan mediaNaturalDuration;
@@ -314,25 +314,25 @@ public partial class MainWindow : Window
         }
 
         /// <summary>
-        /// Reads the whole file into the Stream field, which the completed handler then stores as
+        /// Reads the whole file into the recordBytes field, which the completed handler then stores as
         /// the blob. Files over int.MaxValue bytes cannot be cast to a length.
         /// </summary>
-        public byte[] ConvertFileToStream(string mfile)
+        public byte[] ConvertFileToBytes(string filePath)
         {
-            using (FileStream fs = new FileStream(mfile, FileMode.Open))
+            using (FileStream fs = new FileStream(filePath, FileMode.Open))
             {
                 BinaryReader br = new BinaryReader(fs);
-                this.Stream = br.ReadBytes((int)fs.Length);
+                this.recordBytes = br.ReadBytes((int)fs.Length);
                 fs.Close();
             }
-            return this.Stream;
+            return this.recordBytes;
         }
 
         private void bgwSaveStream2Db_DoWork(object sender, DoWorkEventArgs e)
         {
             try
             {
-                ConvertFileToStream(randomFileNamePath);
+                ConvertFileToBytes(randomFileNamePath);
             }
             catch (Exception ex)
             {
@@ -360,7 +360,7 @@ public partial class MainWindow : Window
                 // "...\records\3f9a1c.wav" gives "3f9a1c.wav".
                 string randomFileName = Regex.Split(randomFileNamePath, "records")[1].Replace("\\","");
                 DalSQLite DalSql = new DalSQLite(DBpath, pass);
-                DalSql.InsertRecordBlob(txtWith.Text, txtDetails.Text, txtReference.Text, txtPhone.Text, Stream, iTimeCounter - 1, "True", 0, 0, 0, randomFileName);
+                DalSql.InsertRecordBlob(txtWith.Text, txtDetails.Text, txtReference.Text, txtPhone.Text, recordBytes, iTimeCounter - 1, "True", 0, 0, 0, randomFileName);
                 this.iTimeCounter = 0;       
             }
             catch (Exception ex)

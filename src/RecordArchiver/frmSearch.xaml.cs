@@ -23,12 +23,12 @@ namespace RecordArchiver
         /// <summary>
         /// Pads a single-digit value to two characters (7 gives "07", 12 stays "12").
         /// </summary>
-        private string TimeWithZerroAhead(int badTimeFormat)
+        private string TwoDigits(int value)
         {
-            if (badTimeFormat.ToString().Length < 2)
-                return "0" + badTimeFormat.ToString();
+            if (value.ToString().Length < 2)
+                return "0" + value.ToString();
             else
-                return badTimeFormat.ToString();
+                return value.ToString();
         }
         /// <summary>
         /// Appends filter clauses to querySearch, each starting with " and ", and closes the window
@@ -53,7 +53,7 @@ namespace RecordArchiver
                     }
                     // Builds "YYYY-MM-DDThh:mm" with fixed-width, zero-padded parts, so the string
                     // clauses compare in date order.
-                    afterDate = DateTimePickerAfter.SelectedDate.Value.Year.ToString() + "-" + TimeWithZerroAhead(DateTimePickerAfter.SelectedDate.Value.Month) + "-" + TimeWithZerroAhead(DateTimePickerAfter.SelectedDate.Value.Day) + "T" + TimeWithZerroAhead(DateTimePickerAfter.SelectedDate.Value.Hour) + ":" + TimeWithZerroAhead(DateTimePickerAfter.SelectedDate.Value.Minute);
+                    afterDate = DateTimePickerAfter.SelectedDate.Value.Year.ToString() + "-" + TwoDigits(DateTimePickerAfter.SelectedDate.Value.Month) + "-" + TwoDigits(DateTimePickerAfter.SelectedDate.Value.Day) + "T" + TwoDigits(DateTimePickerAfter.SelectedDate.Value.Hour) + ":" + TwoDigits(DateTimePickerAfter.SelectedDate.Value.Minute);
                 }
 
                 if (checkBoxBeforeDate.IsChecked == true)
@@ -63,7 +63,7 @@ namespace RecordArchiver
                         MessageBox.Show("Please pick before date");
                         return;
                     }
-                    beforeDate = DateTimePickerbefore.SelectedDate.Value.Year.ToString() + "-" + TimeWithZerroAhead(DateTimePickerbefore.SelectedDate.Value.Month) + "-" + TimeWithZerroAhead(DateTimePickerbefore.SelectedDate.Value.Day) + "T" + TimeWithZerroAhead(DateTimePickerbefore.SelectedDate.Value.Hour) + ":" + TimeWithZerroAhead(DateTimePickerbefore.SelectedDate.Value.Minute);
+                    beforeDate = DateTimePickerbefore.SelectedDate.Value.Year.ToString() + "-" + TwoDigits(DateTimePickerbefore.SelectedDate.Value.Month) + "-" + TwoDigits(DateTimePickerbefore.SelectedDate.Value.Day) + "T" + TwoDigits(DateTimePickerbefore.SelectedDate.Value.Hour) + ":" + TwoDigits(DateTimePickerbefore.SelectedDate.Value.Minute);
 
                 }
 

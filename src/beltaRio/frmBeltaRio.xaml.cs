@@ -85,10 +85,10 @@ namespace beltaRio
                 if (!isUpdate)
                     lblID.Content = Guid.NewGuid().ToString("N");
                 DAL.insertUpdateContact(isUpdate, this.txtLastName.Text.Trim(), this.txtFirstName.Text.Trim(),
-                                (this.txtWorkNumber).Text.Trim(), (txtMobilePhone).Text.Trim(),
-                                (txtHomePhone).Text.Trim(), (txtEmail).Text.Trim(), (txtBoxAddress).Text.Trim(),
-                                 (txtBoxCountry).Text.Trim(), (txtBoxMore).myText.Trim(), (txtFaxNumber.Text).Trim(),
-                                 (txtBoxDetails2.myText).Trim(), (txtBoxDebt).Text.Trim(), (txtDetails).Text.Trim(), comboGroup.Text.Trim(),
+                                this.txtWorkNumber.Text.Trim(), txtMobilePhone.Text.Trim(),
+                                txtHomePhone.Text.Trim(), txtEmail.Text.Trim(), txtBoxAddress.Text.Trim(),
+                                 txtBoxCountry.Text.Trim(), txtBoxMore.myText.Trim(), txtFaxNumber.Text.Trim(),
+                                 txtBoxDetails2.myText.Trim(), txtBoxDebt.Text.Trim(), txtDetails.Text.Trim(), comboGroup.Text.Trim(),
                                  "owner", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), (lblID.Content ?? "").ToString());
                 IsUpdate = true;
             }
