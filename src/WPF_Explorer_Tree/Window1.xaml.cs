@@ -150,13 +150,13 @@ namespace WPF_Explorer_Tree
 
                 // Each read fills at most this many bytes, and one progress report is sent per
                 // chunk.
-                byte[] ibfffer = new byte[1048756];
+                byte[] buffer = new byte[1048756];
 
                 int n;
 
-                while ((n = infile.Read(ibfffer, 0, ibfffer.Length)) > 0)
+                while ((n = infile.Read(buffer, 0, buffer.Length)) > 0)
                 {
-                    fs.Write(ibfffer, 0, n);
+                    fs.Write(buffer, 0, n);
                     // Progress is the share of the source read so far. For example, a
                     // 5,243,780-byte file after one 1,048,756-byte chunk reports 20. An empty file
                     // never enters the loop, so Length is never used as a divisor.
@@ -225,7 +225,7 @@ namespace WPF_Explorer_Tree
                     {
                         if (overwriteQuestion(Source, Dest))
                         {
-                            // Paht to paste
+                            // Path to paste
                             isDoNothing = false;
                             worker.RunWorkerAsync();
                         }
@@ -370,7 +370,7 @@ namespace WPF_Explorer_Tree
         TreeViewItem item;
         bool isDirSelected = false;
         int count = 0;
-        ListSortDirection lisrDirection;
+        ListSortDirection sortDirection;
 
         string fullPath;
 
@@ -406,21 +406,21 @@ namespace WPF_Explorer_Tree
                         // The divisions run on long before the result becomes double, so whole
                         // megabytes are truncated. For example, 1,610,612,736 free bytes gives
                         // 1536 MB, which shows as 1.50 GB.
-                        double fds = drive.TotalFreeSpace / 1024 / 1024;
-                        double fdsgb = fds / 1024;
-                        double fdstb = fdsgb / 1024;
+                        double freeMB = drive.TotalFreeSpace / 1024 / 1024;
+                        double freeGB = freeMB / 1024;
+                        double freeTB = freeGB / 1024;
 
-                        double fts = drive.TotalSize / 1024 / 1024;
-                        double ftsgb = fts / 1024;
-                        double ftstb = ftsgb / 1024;
+                        double totalMB = drive.TotalSize / 1024 / 1024;
+                        double totalGB = totalMB / 1024;
+                        double totalTB = totalGB / 1024;
 
                         // Percentage of the drive that is free, computed from the truncated MB
                         // values.
-                        double freeS = (fds / fts) * 100f;
+                        double freePercent = (freeMB / totalMB) * 100f;
 
                         _LogicDriveDescriptionList = new List<LogicDriveDescription>()
                         {
-                            new LogicDriveDescription(){_VolumeLabel = drive.VolumeLabel, _DriveType =  drive.DriveType.ToString (), _DriveFormat = drive.DriveFormat, _TotalSize = fts.ToString (), _AvailableFreeSpace = fds.ToString (), _allDriveInfo = "Label: " + drive.VolumeLabel + "\nType: " + drive.DriveType.ToString () + "\nFormat: " + drive.DriveFormat + "\nSize: " + fts.ToString () + " MB (" + ftsgb.ToString ("0.00") + " GB) (" + ftstb.ToString ("0.00") + " TB)" + "\nFree Space: " + fds.ToString () + " MB (" + fdsgb.ToString ("0.00") + " GB) (" + fdstb.ToString ("0.00") + " TB)"}
+                            new LogicDriveDescription(){_VolumeLabel = drive.VolumeLabel, _DriveType =  drive.DriveType.ToString (), _DriveFormat = drive.DriveFormat, _TotalSize = totalMB.ToString (), _AvailableFreeSpace = freeMB.ToString (), _allDriveInfo = "Label: " + drive.VolumeLabel + "\nType: " + drive.DriveType.ToString () + "\nFormat: " + drive.DriveFormat + "\nSize: " + totalMB.ToString () + " MB (" + totalGB.ToString ("0.00") + " GB) (" + totalTB.ToString ("0.00") + " TB)" + "\nFree Space: " + freeMB.ToString () + " MB (" + freeGB.ToString ("0.00") + " GB) (" + freeTB.ToString ("0.00") + " TB)"}
                         };
 
                         // The list holds one entry, so the tooltip is that drive's summary.
@@ -667,22 +667,22 @@ namespace WPF_Explorer_Tree
             // columns, so switching from Name to Size also reverses the order.
             if (isButtonClicked)
             {
-                if (lisrDirection == System.ComponentModel.ListSortDirection.Ascending)
+                if (sortDirection == System.ComponentModel.ListSortDirection.Ascending)
                 {
-                    lisrDirection = System.ComponentModel.ListSortDirection.Descending;
+                    sortDirection = System.ComponentModel.ListSortDirection.Descending;
                 }
                 else
                 {
-                    lisrDirection = System.ComponentModel.ListSortDirection.Ascending;
+                    sortDirection = System.ComponentModel.ListSortDirection.Ascending;
                 }
             }
             else
             // files added by c_Thresold automatically sort by  created by --> LastWriteTime
             {
-                lisrDirection = System.ComponentModel.ListSortDirection.Descending;
+                sortDirection = System.ComponentModel.ListSortDirection.Descending;
             }
 
-            SortDescription sd = new SortDescription(byWhat, lisrDirection);
+            SortDescription sd = new SortDescription(byWhat, sortDirection);
             view.SortDescriptions.Add(sd);
             view.Refresh();
 
@@ -923,30 +923,30 @@ namespace WPF_Explorer_Tree
                 FileInfo di = new FileInfo(Dest);
 
                 // Create the name (created) setting timestamps
-                string source2 = Path.GetFileName(Source) + "  " + fi.Length + " bytes " +
+                string sourceDescription = Path.GetFileName(Source) + "  " + fi.Length + " bytes " +
                     File.GetLastWriteTime(Source).ToString();
 
-                string Destination2 = Path.GetFileName(Dest) + "  " + di.Length + " bytes " +
+                string destinationDescription = Path.GetFileName(Dest) + "  " + di.Length + " bytes " +
                     File.GetLastWriteTime(Dest).ToString();
 
                 // The last five characters of each description are dropped before comparing, so
                 // the end of the time text is ignored. Which part that covers depends on the
                 // culture's date format.
-                string s = source2.Remove(source2.Length - 5, 5);
-                string s2;
-                string d = Destination2.Remove(Destination2.Length - 5, 5);
+                string s = sourceDescription.Remove(sourceDescription.Length - 5, 5);
+                string question;
+                string d = destinationDescription.Remove(destinationDescription.Length - 5, 5);
                 if (s == d)
                 {
-                    s2 = " --& HAVE SAME PROPERTIES-- do you still want to overwrite it?";
+                    question = " --& HAVE SAME PROPERTIES-- do you still want to overwrite it?";
                 }
                 else
                 {
-                    s2 = " --BUT DIFFERENT-- overwrite it?";
+                    question = " --BUT DIFFERENT-- overwrite it?";
                 }
 
                 Tools.Core.WpfMessage.TopMostMessageBox(
-                    "Source:\n" + source2 + "\n\n" + "Destination:\n" + Destination2 + "\n" +
-                    "already exists " + s2, true, false);
+                    "Source:\n" + sourceDescription + "\n\n" + "Destination:\n" + destinationDescription + "\n" +
+                    "already exists " + question, true, false);
 
                 // The answer is read from a static flag that the message box sets.
                 if (Tools.Core.WpfMessage.isOkClicked)
@@ -996,7 +996,7 @@ namespace WPF_Explorer_Tree
                             // FileMode.Create.
                             File.Delete(Dest);   // Replace all
 
-                            // Paht to paste
+                            // Path to paste
                             isDoNothing = false;
                             worker.RunWorkerAsync();
                         }

@@ -21,7 +21,7 @@ namespace Tools.Core.CopyBackup
         /// The caller reads this after the window closes. Cancel resets it to empty, so empty means
         /// no password was given.
         /// </summary>
-        public String password16chars = "";
+        public String password = "";
         public frmPass()
         {
             InitializeComponent();
@@ -32,7 +32,7 @@ namespace Tools.Core.CopyBackup
             if (isDecrypt)
             {
                 btnSubmit.IsEnabled = true;
-                password16chars = tbEncryptPass.Password;
+                password = tbEncryptPass.Password;
             }
             // Counter label, for example "Pasword:  5/8" with the default limit of 8. It is
             // replaced by "Ok" when the length is exactly the limit.
@@ -57,7 +57,7 @@ namespace Tools.Core.CopyBackup
                 {
                     lblPassword2.Content = "Ok";
                     lblPassword2.Background = new SolidColorBrush(Colors.LightGreen);
-                    password16chars = tbEncryptPass.Password;
+                    password = tbEncryptPass.Password;
                     btnSubmit.IsEnabled = true;
                 }
                 else
@@ -81,7 +81,7 @@ namespace Tools.Core.CopyBackup
 
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
-            password16chars = "";
+            password = "";
             this.Close();
         }
 
@@ -96,7 +96,7 @@ namespace Tools.Core.CopyBackup
 
         private void tbEncryptPassConfirm_KeyDown(object sender, KeyEventArgs e)
         {
-            // Return closes whatever Submit's state is, so password16chars keeps the last value
+            // Return closes whatever Submit's state is, so password keeps the last value
             // stored.
             if (e.Key == Key.Return)
             {

@@ -39,14 +39,14 @@ namespace WpfTray.Tools.CopyBackup
         Process proc;
         bool isCancel = false;
         bool isBtnBackupNow = false;
-        public string fulleNameWithSpaces;
+        public string fullNameWithSpaces;
         List<string> GlobalToDir = new List<string>();
         List<string> GlobalFromDir = new List<string>();
         public static event EventHandler<ProcessEventArgsCopyBackup> processCompletedBackup;
         string DelFile1;
         string DelFile2;
         string DelFile3;
-        string saveLasMessageCount;
+        string lastCopiedMessage;
         string addRemark;
         string file2zip;
         public string zippedFilePath;
@@ -322,7 +322,7 @@ namespace WpfTray.Tools.CopyBackup
                 {
                     if (e.Data.ToLower().Contains("file(s) copied"))
                     {
-                        saveLasMessageCount = e.Data;
+                        lastCopiedMessage = e.Data;
                     }
                 }
             }
@@ -403,7 +403,7 @@ namespace WpfTray.Tools.CopyBackup
                     addRemark = textBoxAddRemark.Text;
                     CultureInfo uiCulture;
                     uiCulture = CultureInfo.CreateSpecificCulture("en-US");
-                    file2zip = GlobalToDir[globalProcessNumber] + ("_" + DateTime.Now.ToString(uiCulture.DateTimeFormat.ShortDatePattern, uiCulture) + "." + DateTime.Now.ToShortTimeString() + "_" + saveLasMessageCount.Split(' ')[0] + "(f)" + addRemark).Replace(" ", ".").Replace("/", "-").Replace(":", "_") + ".zip";
+                    file2zip = GlobalToDir[globalProcessNumber] + ("_" + DateTime.Now.ToString(uiCulture.DateTimeFormat.ShortDatePattern, uiCulture) + "." + DateTime.Now.ToShortTimeString() + "_" + lastCopiedMessage.Split(' ')[0] + "(f)" + addRemark).Replace(" ", ".").Replace("/", "-").Replace(":", "_") + ".zip";
                     UpdateMessage("Start zipping: " + file2zip, "green");
                     progressZip.Value = 20;
 
@@ -538,7 +538,7 @@ namespace WpfTray.Tools.CopyBackup
             }
             frm.maxCharCount = 16;
             frm.ShowDialog();
-            storedPassword = frm.password16chars;
+            storedPassword = frm.password;
             progressEncrypt.Value = 0;
             if (string.IsNullOrWhiteSpace(storedPassword) || storedPassword.Length < 16)
             {
@@ -557,7 +557,7 @@ namespace WpfTray.Tools.CopyBackup
                 return;
             }
 
-            if (string.IsNullOrWhiteSpace(fulleNameWithSpaces))
+            if (string.IsNullOrWhiteSpace(fullNameWithSpaces))
             {
                 OpenFileDialog openFileDialog1 = null;
 
@@ -571,7 +571,7 @@ namespace WpfTray.Tools.CopyBackup
             }
             else
             {
-                fileFullPath = fulleNameWithSpaces;
+                fileFullPath = fullNameWithSpaces;
             }
 
             if (fileFullPath.Contains("0000"))
@@ -804,7 +804,7 @@ namespace WpfTray.Tools.CopyBackup
                     foreach (string dirPattern in directoryList)
                     {
                         progressDeleteDirectories.Value = 0;
-                        DeleteDitectories(GlobalToDir[globalProcessNumber], dirPattern);
+                        DeleteMatchingDirectories(GlobalToDir[globalProcessNumber], dirPattern);
                         progressDeleteDirectories.Value = 20;
                     }
                     globalProcessNumber = globalProcessNumber + 1;
@@ -850,7 +850,7 @@ namespace WpfTray.Tools.CopyBackup
             return (Size);
         }
 
-        private void DeleteDitectories(string SourceDirectory, string SearchPattern)
+        private void DeleteMatchingDirectories(string SourceDirectory, string SearchPattern)
         {
             try
             {
@@ -879,7 +879,7 @@ namespace WpfTray.Tools.CopyBackup
                                 UpdateMessage("Deleted recursive directory: " + dir1, "green");
                             }
                         }
-                        DeleteDitectories(dir, SearchPattern);
+                        DeleteMatchingDirectories(dir, SearchPattern);
                     }
                 }
             }
@@ -1121,13 +1121,13 @@ namespace WpfTray.Tools.CopyBackup
                     }
                     int ReadByte = 0;
 
-                    Byte[] DarrBuff = new byte[1024];
-                    FileStream FsSrd = new System.IO.FileStream(file, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Read);
-                    while ((ReadByte = FsSrd.Read(DarrBuff, 0, 1024)) > 0)
+                    Byte[] buffer = new byte[1024];
+                    FileStream FsChunk = new System.IO.FileStream(file, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Read);
+                    while ((ReadByte = FsChunk.Read(buffer, 0, 1024)) > 0)
                     {
-                        Fs.Write(DarrBuff, 0, ReadByte);
+                        Fs.Write(buffer, 0, ReadByte);
                     }
-                    FsSrd.Close();
+                    FsChunk.Close();
                     fileWritten = fileNameNo000x;
                 }
 
@@ -1191,27 +1191,27 @@ namespace WpfTray.Tools.CopyBackup
         }
 
 
-        public bool SplitFile(string SourceFile, int nNoofFiles)
+        public bool SplitFile(string SourceFile, int numberOfFiles)
         {
             bool retval = false;
 
             try
             {
                 FileStream FsSource = new System.IO.FileStream(SourceFile, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-                int OpSize = (int)Math.Ceiling((double)FsSource.Length / (double)nNoofFiles);
-                for (int i = 0; i < nNoofFiles; i++)
+                int chunkSize = (int)Math.Ceiling((double)FsSource.Length / numberOfFiles);
+                for (int i = 0; i < numberOfFiles; i++)
                 {
                     string nameNoExt = Path.GetFileNameWithoutExtension(SourceFile);
                     string ext = Path.GetExtension(SourceFile);
-                    System.IO.FileStream FsDest = new System.IO.FileStream(Path.GetDirectoryName(SourceFile) + "\\" + nameNoExt + "." + i.ToString().PadLeft(5, Convert.ToChar("0")) + ext + ".tmp", System.IO.FileMode.Create, System.IO.FileAccess.Write);
+                    System.IO.FileStream FsDest = new System.IO.FileStream(Path.GetDirectoryName(SourceFile) + "\\" + nameNoExt + "." + i.ToString().PadLeft(5, '0') + ext + ".tmp", System.IO.FileMode.Create, System.IO.FileAccess.Write);
                     string FilePath = Path.GetDirectoryName(SourceFile);
 
                     int ReadByte = 0;
-                    byte[] buffer = new byte[OpSize];
-                    if ((ReadByte = FsSource.Read(buffer, 0, OpSize)) > 0)
+                    byte[] buffer = new byte[chunkSize];
+                    if ((ReadByte = FsSource.Read(buffer, 0, chunkSize)) > 0)
                     {
                         FsDest.Write(buffer, 0, ReadByte);
-                        string msg = nameNoExt + "." + i.ToString().PadLeft(3, Convert.ToChar("0")) + ext.ToString();
+                        string msg = nameNoExt + "." + i.ToString().PadLeft(3, '0') + ext;
                         UpdateMessage(msg + ".tmp", "green");
                     }
                     FsDest.Close();

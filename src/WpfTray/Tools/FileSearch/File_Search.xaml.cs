@@ -45,7 +45,7 @@ namespace WpfTray.Tools.FileSearch
         private string selectedPathGridView;
 
         private string selectedPathListView;
-        private bool isCheckd;
+        private bool isChecked;
 
         #endregion
 
@@ -171,7 +171,7 @@ namespace WpfTray.Tools.FileSearch
         {
             try
             {
-                isCheckd = false;
+                isChecked = false;
                 lblResultCount.Visibility = Visibility.Visible;
                 btnCheckAll.Content = "Check All";
                 btnCleanSingleFiles.Background = new SolidColorBrush(Colors.LightGray);
@@ -296,7 +296,7 @@ namespace WpfTray.Tools.FileSearch
                     if (item.Value > 1)
                     {
                         multiplicationFiles++;
-                        addToFinishdedDoubledList(item.Key);
+                        addToDuplicateList(item.Key);
                     }
 
                 listViewResults.ItemsSource = SearchResultObservCollectionNoSingles;
@@ -308,7 +308,7 @@ namespace WpfTray.Tools.FileSearch
             }
         }
 
-        private void addToFinishdedDoubledList(string key)
+        private void addToDuplicateList(string key)
         {
             try
             {
@@ -611,12 +611,12 @@ namespace WpfTray.Tools.FileSearch
             {
                 if (btnCheckAll.Content.ToString() == "Check All")
                 {
-                    isCheckd = true;
+                    isChecked = true;
                     btnCheckAll.Content = "Uncheck All";
                 }
                 else
                 {
-                    isCheckd = false;
+                    isChecked = false;
                     btnCheckAll.Content = "Check All";
                 }
 
@@ -624,7 +624,7 @@ namespace WpfTray.Tools.FileSearch
                 // button is GreenYellow, as btnDeleteAllChecked_Click picks it.
                 ObservableCollection<SearchResults> shown = (btnCleanSingleFiles.Background as SolidColorBrush)?.Color == Colors.GreenYellow
                     ? SearchResultObservCollectionNoSingles : SearchResultObservCollection;
-                foreach (var item in shown) item.IsSelected = isCheckd;
+                foreach (var item in shown) item.IsSelected = isChecked;
                 // The ItemsSource is reset and reassigned so the rows are redrawn with the new
                 // IsSelected values.
                 listViewResults.ItemsSource = null;
@@ -639,7 +639,7 @@ namespace WpfTray.Tools.FileSearch
                     // Column 3 is the "Choose" checkbox column in the grid's declared column
                     // order. Reordering the columns in the XAML would change which cell this
                     // targets.
-                    if (row != null) (dgResults.Columns[3].GetCellContent(row) as CheckBox).IsChecked = isCheckd;
+                    if (row != null) (dgResults.Columns[3].GetCellContent(row) as CheckBox).IsChecked = isChecked;
                 }
             }
             catch (Exception ex)
