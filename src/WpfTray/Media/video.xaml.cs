@@ -51,7 +51,7 @@ namespace WpfTray.Media
         /// </summary>
         int mouseClick = 0;
 
-        Stopwatch stopWatch1 = new Stopwatch();
+        Stopwatch stopWatch = new Stopwatch();
 
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
         {
@@ -60,13 +60,13 @@ namespace WpfTray.Media
             DragMove();
         }
 
-        public video(string fulleNameWithSpaces)
+        public video(string fullNameWithSpaces)
         {
             InitializeComponent();
 
-            videoName = System.IO.Path.GetFileName(fulleNameWithSpaces);
+            videoName = System.IO.Path.GetFileName(fullNameWithSpaces);
 
-            fullPath = fulleNameWithSpaces;
+            fullPath = fullNameWithSpaces;
 
             try
             {
@@ -74,9 +74,9 @@ namespace WpfTray.Media
                 timer.Interval = TimeSpan.FromSeconds(1);
                 timer.Tick += new EventHandler(timer_Tick);
 
-                if (!string.IsNullOrWhiteSpace(fulleNameWithSpaces))
+                if (!string.IsNullOrWhiteSpace(fullNameWithSpaces))
                 {
-                    mePlayer.Source = new Uri(fulleNameWithSpaces);
+                    mePlayer.Source = new Uri(fullNameWithSpaces);
                     // Sets the button from "Play" to "Pause" and starts playback; this first call
                     // also runs InitializePropertyValues.
                     btnPlay_Click(null, null);
@@ -291,8 +291,8 @@ namespace WpfTray.Media
 
         private async void InitializePropertyValues()
         {
-            mePlayer.Volume = (double)volumeSlider.Value;
-            mePlayer.SpeedRatio = (double)speedRatioSlider.Value;
+            mePlayer.Volume = volumeSlider.Value;
+            mePlayer.SpeedRatio = speedRatioSlider.Value;
             mePlayer.MediaEnded += mePlayer_MediaEnded;
             // Waits four seconds, without blocking the UI thread, so the media opens and
             // NaturalVideoWidth and NaturalVideoHeight are known before the window is sized.
@@ -344,13 +344,13 @@ namespace WpfTray.Media
 
         private void ChangeMediaSpeedRatio(object sender, RoutedPropertyChangedEventArgs<double> args)
         {
-            mePlayer.SpeedRatio = (double)speedRatioSlider.Value;
+            mePlayer.SpeedRatio = speedRatioSlider.Value;
             textBoxSpeed.Text = "Speed " + speedRatioSlider.Value.ToString();
         }
 
         private void ChangeMediaVolume(object sender, RoutedPropertyChangedEventArgs<double> args)
         {
-            mePlayer.Volume = (double)volumeSlider.Value;
+            mePlayer.Volume = volumeSlider.Value;
         }
 
         private void btnClose_Click(object sender, RoutedEventArgs e)
@@ -462,9 +462,9 @@ namespace WpfTray.Media
 
         void RenderingDone()
         {
-            Trace.WriteLine("After rendering is done: " + stopWatch1.ElapsedMilliseconds);
+            Trace.WriteLine("After rendering is done: " + stopWatch.ElapsedMilliseconds);
             // Under 600 ms since the first click counts as a double click.
-            if (stopWatch1.ElapsedMilliseconds < 600)
+            if (stopWatch.ElapsedMilliseconds < 600)
             {
                 btnMaximize_Click(null, null);
             }
@@ -479,8 +479,8 @@ namespace WpfTray.Media
             mouseClick++;
             if (mouseClick == 1)
             {
-                stopWatch1.Reset();
-                stopWatch1.Start();
+                stopWatch.Reset();
+                stopWatch.Start();
             }
 
             if (mouseClick == 2)

@@ -186,7 +186,7 @@ namespace WpfTray.Tools
                     img.Dispose();
                     GC.Collect();
                     // Whole-percent progress, e.g. 3 of 8 files gives 37.5, rounded to 38.
-                    int progress = Convert.ToInt32(((double)count / (double)total) * 100);
+                    int progress = Convert.ToInt32(((double)count / total) * 100);
                     (sender as BackgroundWorker).ReportProgress(progress);
                 }
                 Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, new ThreadStart(() => {
@@ -265,7 +265,7 @@ namespace WpfTray.Tools
                 foreach (FileInfo fi in files)
                 {
                     string pathToFile = path + "\\" + fi.Name;
-                    string newPath2 = newDirPath + "\\" + fi.Name;
+                    string newFilePath = newDirPath + "\\" + fi.Name;
                   
                     // Files of 1000 bytes or less are skipped and not counted, so progress can
                     // stop short of 100.
@@ -273,12 +273,12 @@ namespace WpfTray.Tools
                     {
                         count++;
                         img = System.Drawing.Image.FromFile(pathToFile);
-                        System.Drawing.Image resized = resizeImage(img, newPath2, new System.Drawing.Size(MyWidth * Percentage / 100, MyHeight * Percentage / 100));
+                        System.Drawing.Image resized = resizeImage(img, newFilePath, new System.Drawing.Size(MyWidth * Percentage / 100, MyHeight * Percentage / 100));
                         // The loaded image and the resized copy are released, so no file stays locked.
                         img.Dispose();
                         resized?.Dispose();
                         GC.Collect();
-                        int progress = Convert.ToInt32(((double)count / (double)total) * 100);
+                        int progress = Convert.ToInt32(((double)count / total) * 100);
                         (sender as BackgroundWorker).ReportProgress(progress);
                         Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, new ThreadStart(() => {
 
@@ -395,9 +395,9 @@ namespace WpfTray.Tools
                 }
 
                 // Tags the output name, e.g. photo.png becomes photo_wm.png.
-                string fulPathTemp = fullPath.Replace(suffix, "_wm" + suffix);
+                string watermarkedPath = fullPath.Replace(suffix, "_wm" + suffix);
 
-                imgBmp.Save(fulPathTemp);
+                imgBmp.Save(watermarkedPath);
                 imgGraphics.Dispose();
 
             }

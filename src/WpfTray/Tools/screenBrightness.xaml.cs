@@ -91,7 +91,7 @@ namespace WpfTray.Tools
             moc.Dispose();
             mos.Dispose();
 
-            return (int)curBrightness;
+            return curBrightness;
         }
 
         static byte[] GetBrightnessLevels()

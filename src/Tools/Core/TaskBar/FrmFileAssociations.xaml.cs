@@ -71,14 +71,14 @@ namespace Tools.Core.TaskBar
         {
             // Scales up, drops the fraction toward zero, then scales back: 7.8964 at 2 places
             // gives 789.64, then 789, then 7.89; -7.8964 gives -7.89.
-            decimal num = (decimal)Math.Pow(10.0, decimalPlaces);
-            return Math.Truncate(value * num) / num;
+            decimal scale = (decimal)Math.Pow(10.0, decimalPlaces);
+            return Math.Truncate(value * scale) / scale;
         }
 
         public static double ConvertBytesToGigabytes(ulong bytes)
         {
             // Divides by 1024^3, so 17179869184 bytes gives 16.0.
-            return (double)bytes / 1073741824.0;
+            return bytes / 1073741824.0;
         }
 
         private decimal GetRamInformation()
@@ -130,12 +130,12 @@ namespace Tools.Core.TaskBar
                 using (Process process = new Process { StartInfo = startInfo })
                 {
                     process.Start();
-                    string text = process.StandardOutput.ReadToEnd();
-                    string text2 = process.StandardError.ReadToEnd();
+                    string output = process.StandardOutput.ReadToEnd();
+                    string error = process.StandardError.ReadToEnd();
                     process.WaitForExit();
                     // Error output is appended after standard output, so callers can search one
                     // string for messages written to either stream.
-                    return text + "\n" + text2;
+                    return output + "\n" + error;
                 }
             }
             catch (Exception ex)
@@ -166,29 +166,29 @@ namespace Tools.Core.TaskBar
         {
             try
             {
-                string text = ExecuteCommand("(Get-ComputerInfo).OsLastBootUpTime");
-                string text2 = "Get-WinEvent -MaxEvents 1 -FilterHashTable @{ProviderName='Microsoft-Windows-Power-Troubleshooter';LogName='System';ID='1'}";
-                string text3 = ExecuteCommand(text2);
-                string text4 = "";
+                string bootTime = ExecuteCommand("(Get-ComputerInfo).OsLastBootUpTime");
+                string hibernationQuery = "Get-WinEvent -MaxEvents 1 -FilterHashTable @{ProviderName='Microsoft-Windows-Power-Troubleshooter';LogName='System';ID='1'}";
+                string hibernationEvent = ExecuteCommand(hibernationQuery);
+                string hibernationTime = "";
                 // With no matching event, Get-WinEvent writes a "No events were found" message to
                 // error output, which ExecuteCommand appends to the result.
-                if (text3.ToLower().Contains("no events"))
+                if (hibernationEvent.ToLower().Contains("no events"))
                 {
-                    text4 = "No Hibernation on this system";
+                    hibernationTime = "No Hibernation on this system";
                 }
                 else
                 {
                     // Assumes the fifth line of the trimmed table output is the event row. Its
                     // first column must end at a run of seven spaces, and that column is kept as
                     // the time shown.
-                    string[] array = text3.Trim().Split('\n');
-                    string[] array2 = Regex.Split(array[4], "       ");
-                    text4 = array2[0];
+                    string[] lines = hibernationEvent.Trim().Split('\n');
+                    string[] columns = Regex.Split(lines[4], "       ");
+                    hibernationTime = columns[0];
                 }
 
                 // Each UpTime access creates and reads a new counter, so days, hours and minutes
                 // come from three separate readings.
-                lblUptime.Content = "System Uptime from Reboot:" + text.TrimEnd() + "  Or:  " + UpTime.Days.ToString() + " days, " + UpTime.Hours.ToString() + " hours, " + UpTime.Minutes.ToString() + " minutes\nSystem Uptime after Hibernation: " + text4;
+                lblUptime.Content = "System Uptime from Reboot:" + bootTime.TrimEnd() + "  Or:  " + UpTime.Days.ToString() + " days, " + UpTime.Hours.ToString() + " hours, " + UpTime.Minutes.ToString() + " minutes\nSystem Uptime after Hibernation: " + hibernationTime;
             }
             catch (InvalidOperationException ex)
             {

@@ -43,7 +43,7 @@ namespace WpfTray.Tools.HW
     public partial class WifiScanner : Window
     {
         private string selectedSSID = "";
-        private string titleHelpr = "Wifi network is turned off";
+        private string wifiOffTitle = "Wifi network is turned off";
         DispatcherTimer dispatcherTimer = new DispatcherTimer();
         string ConnectedSSID;
         public WifiScanner()
@@ -59,7 +59,7 @@ namespace WpfTray.Tools.HW
                 }
                 // The constructor checks the radio first, since scanning while it is off is
                 // pointless.
-                if (Title != titleHelpr)
+                if (Title != wifiOffTitle)
                 {
                     Scan();
                 }
@@ -137,7 +137,7 @@ namespace WpfTray.Tools.HW
         private void dispatcherTimer_Tick(object sender, EventArgs e)
         {
             scanConnected();
-            if (Title != titleHelpr)
+            if (Title != wifiOffTitle)
             {
                 Scan();
             }
@@ -167,14 +167,14 @@ namespace WpfTray.Tools.HW
                     }
                 };
                 process.Start();
-                var ouput = process.StandardOutput.ReadToEnd();
+                var output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
                 lblMessage.Visibility = Visibility.Hidden;
                 dgResults.Visibility = Visibility.Visible;
                 var radioOff = "There is no wireless interface on the system";
-                // Each branch sets Title, and callers compare Title with titleHelpr to decide
+                // Each branch sets Title, and callers compare Title with wifiOffTitle to decide
                 // whether to scan, so the title doubles as the radio state.
-                if (ouput.Contains(radioOff))
+                if (output.Contains(radioOff))
                 {
                     lblMessage.Visibility = Visibility.Visible;
                     dgResults.Visibility = Visibility.Hidden;
@@ -184,13 +184,13 @@ namespace WpfTray.Tools.HW
                     ConnectedSSID = "";
                     return false;
                 }
-                else if (ouput.ToLower().Contains("software off"))
+                else if (output.ToLower().Contains("software off"))
                 {
-                    Title = titleHelpr;
+                    Title = wifiOffTitle;
                     ConnectedSSID = "";
                     return false;
                 }
-                else if (ouput.ToLower().Contains("disconnected"))
+                else if (output.ToLower().Contains("disconnected"))
                 {
                     Title = "Not Connected";
                     ConnectedSSID = "";
@@ -199,20 +199,20 @@ namespace WpfTray.Tools.HW
 
                 if (cbDebugWifi.IsChecked.GetValueOrDefault())
                 {
-                    WpfWindow.ShowCrashReport(ouput, "Wifi: all ouput..");
+                    WpfWindow.ShowCrashReport(output, "Wifi: all ouput..");
                 }
                 // Takes the text after the first "State", then after the next "SSID", then after
                 // the first ":" in that. The "SSID" match is the SSID line, since BSSID comes
                 // later in the output; a missing piece throws IndexOutOfRange, which the catch
                 // below reports.
-                var ssidT  = Regex.Split(Regex.Split(Regex.Split(ouput, "State")[1], "SSID")[1], ":")[1];
+                var ssidText  = Regex.Split(Regex.Split(Regex.Split(output, "State")[1], "SSID")[1], ":")[1];
                 // The segment runs up to the following "BSSID" label, so dropping the last three
                 // characters removes the "B" plus the line break before it. Example: " Home\r\n
                 // B" keeps " Home\r\n" and Trim gives "Home".
-                var connectedSSID = ssidT.Remove(ssidT.Length - 3).Trim();
+                var connectedSSID = ssidText.Remove(ssidText.Length - 3).Trim();
                 if (cbDebugWifi.IsChecked.GetValueOrDefault())
                 {
-                    WpfWindow.ShowCrashReport("ssidT: >" + ssidT + "<\n----------final:-->" + connectedSSID + "<", "check");
+                    WpfWindow.ShowCrashReport("ssidT: >" + ssidText + "<\n----------final:-->" + connectedSSID + "<", "check");
                 }
                 Title = "You are connected to: \"" + connectedSSID + "\"";
                 ConnectedSSID = connectedSSID;
@@ -483,8 +483,8 @@ namespace WpfTray.Tools.HW
 
                 // Right-clicking records the current selection for the context-menu Connect.
                 if (dgResults.SelectedItem == null) { return; }
-                WifiNetwork selectedNework = (WifiNetwork)dgResults.SelectedItem;
-                selectedSSID = selectedNework.SSID;
+                WifiNetwork selectedNetwork = (WifiNetwork)dgResults.SelectedItem;
+                selectedSSID = selectedNetwork.SSID;
             }
             catch (Exception ex)
             {

@@ -21,7 +21,7 @@ namespace WpfTray.Tools.QueryMSSql
     {
         private static string sqlServer = "SERVER=SQLOLEDB;Data source=203.0.113.10";
         private static string UserName = "selsaVex_user1";
-        public static string cns = "1234";
+        public static string connectionString = "1234";
         private static string db = "selsaVex_main_ms2016_db";
 
         DispatcherTimer dispatcherTimer = new DispatcherTimer();
@@ -103,7 +103,7 @@ namespace WpfTray.Tools.QueryMSSql
             tbCommands.Text = Query;
             // Kept in step with btnExecuteQuery_Click, which builds the same string format from
             // the same fields.
-            cns = "Data Source=" + tbServerURL.Text.Trim() + ";Initial Catalog=" + comboBoxDBs.Text.Trim() + ";User ID=" + tbUserName.Text.Trim() + ";Password=" + passwordBoxEncrypted.Password.Trim();
+            connectionString = "Data Source=" + tbServerURL.Text.Trim() + ";Initial Catalog=" + comboBoxDBs.Text.Trim() + ";User ID=" + tbUserName.Text.Trim() + ";Password=" + passwordBoxEncrypted.Password.Trim();
         }
 
         /// <summary>
@@ -167,7 +167,7 @@ namespace WpfTray.Tools.QueryMSSql
         }
         /// <summary>
         /// Runs the selected text, or the whole editor when nothing is selected, against the server
-        /// in cns. Returns an empty DataSet, with the error in err, if an exception is caught.
+        /// in connectionString. Returns an empty DataSet, with the error in err, if an exception is caught.
         /// </summary>
         private System.Data.DataSet RunQuery()
         {
@@ -189,7 +189,7 @@ namespace WpfTray.Tools.QueryMSSql
                       {
                           runErrorStatusBar("You must enter a query, Error y12", Brushes.Red);
                       }
-                      QueryMaster UserDBMaster = new QueryMaster(cns);
+                      QueryMaster UserDBMaster = new QueryMaster(connectionString);
                       dataset = UserDBMaster.ExecuteQuery(input, out err);
                   }
                   catch (Exception ex)
@@ -228,7 +228,7 @@ namespace WpfTray.Tools.QueryMSSql
             }
             // Rebuilds the connection string from the current field values, so edits take effect
             // without pressing Save.
-            cns = "Data Source=" + tbServerURL.Text.Trim() + ";Initial Catalog=" + comboBoxDBs.Text.Trim() + ";User ID=" + tbUserName.Text.Trim() + ";Password=" + passwordBoxEncrypted.Password.Trim();
+            connectionString = "Data Source=" + tbServerURL.Text.Trim() + ";Initial Catalog=" + comboBoxDBs.Text.Trim() + ";User ID=" + tbUserName.Text.Trim() + ";Password=" + passwordBoxEncrypted.Password.Trim();
             try
             {
                 // RunQuery runs on the UI thread through Dispatcher.Invoke, so the window blocks

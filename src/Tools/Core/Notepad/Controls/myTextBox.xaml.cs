@@ -57,24 +57,24 @@ namespace Tools.Core.Notepad.Controls
         {
             try
             {
-                string text2 = e.DataObject.GetData(typeof(string)) as string;
-                if (text2 != null)
+                string pasted = e.DataObject.GetData(typeof(string)) as string;
+                if (pasted != null)
                 {
                     // Only the exact forms "Euro" and "euro" are replaced, also inside words:
                     // "Europe" becomes "€pe", while "EURO" is left alone.
-                    string text = Regex.Replace(text2, "Euro", "€");
-                    text = Regex.Replace(text, "euro", "€");
-                    if (text != text2)
+                    string converted = Regex.Replace(pasted, "Euro", "€");
+                    converted = Regex.Replace(converted, "euro", "€");
+                    if (converted != pasted)
                     {
                         // The original paste is cancelled, and the converted text is pasted
                         // through the clipboard. The user's text is then put back, replacing any
                         // other clipboard formats.
                         e.CancelCommand();
-                        Clipboard.SetText(text);
+                        Clipboard.SetText(converted);
                         // This re-enters OnPaste. The converted text has no "Euro" left, so that
                         // second call does not paste again.
                         ApplicationCommands.Paste.Execute(null, (TextBox)sender);
-                        Clipboard.SetText(text2);
+                        Clipboard.SetText(pasted);
                     }
                     // Marks the paste so TextChanged does not raise the event a second time. The
                     // next SelectionChanged clears the mark.
@@ -125,31 +125,31 @@ namespace Tools.Core.Notepad.Controls
         {
             try
             {
-                int num = 0;
-                int num2 = 0;
+                int column = 0;
+                int lineStart = 0;
                 this.oldLineNum = this.lineNum;
-                int num3 = this.textBoxMain.CaretIndex;
-                this.lineNum = this.textBoxMain.GetLineIndexFromCharacterIndex(num3);
-                string text = "";
+                int caretIndex = this.textBoxMain.CaretIndex;
+                this.lineNum = this.textBoxMain.GetLineIndexFromCharacterIndex(caretIndex);
+                string lineText = "";
                 if (this.lineNum >= 0)
                 {
                     // Removing the line break makes a line holding only a newline count as empty,
                     // so its column shows 0.
-                    text = this.textBoxMain.GetLineText(this.lineNum).Replace(Environment.NewLine, string.Empty);
+                    lineText = this.textBoxMain.GetLineText(this.lineNum).Replace(Environment.NewLine, string.Empty);
                 }
                 // Before the lines are laid out the line index is -1, and the line starts at 0.
-                num2 = this.lineNum >= 0 ? this.textBoxMain.GetCharacterIndexFromLineIndex(this.lineNum) : 0;
+                lineStart = this.lineNum >= 0 ? this.textBoxMain.GetCharacterIndexFromLineIndex(this.lineNum) : 0;
                 if (!this.isPaste)
                 {
-                    if (this.oldLineNum != this.lineNum && num3 == num2)
+                    if (this.oldLineNum != this.lineNum && caretIndex == lineStart)
                     {
-                        num = 0;
+                        column = 0;
                     }
                     else
                     {
                         // The column is zero-based and the line is shown one-based: caret 12 on
                         // line index 2 starting at 8 gives "Ln: 3, Ch: 4".
-                        num = num3 - num2;
+                        column = caretIndex - lineStart;
                     }
                 }
                 else
@@ -157,11 +157,11 @@ namespace Tools.Core.Notepad.Controls
                     // The first selection update after a paste reports column 0.
                     this.isPaste = false;
                 }
-                if (string.IsNullOrEmpty(text))
+                if (string.IsNullOrEmpty(lineText))
                 {
-                    num = 0;
+                    column = 0;
                 }
-                countCharLinePosUCEvent?.Invoke("Ln: " + (this.lineNum + 1).ToString() + ", Ch: " + num.ToString());
+                countCharLinePosUCEvent?.Invoke("Ln: " + (this.lineNum + 1).ToString() + ", Ch: " + column.ToString());
             }
             catch (Exception ex)
             {
