@@ -313,10 +313,10 @@ namespace WellaDor
                     double percent = (partial / fileInf.Length) * 100;
                     if (FtpProgress != null)
                     {
-                        SendingProgressEventArgs _ee = new SendingProgressEventArgs();
-                        _ee.ActualPercentage = (int)percent;
-                        _ee._fileName = fileName;
-                        FtpProgress(this, _ee);
+                        SendingProgressEventArgs args = new SendingProgressEventArgs();
+                        args.ActualPercentage = (int)percent;
+                        args._fileName = fileName;
+                        FtpProgress(this, args);
                     }
                 }
 
@@ -379,10 +379,10 @@ namespace WellaDor
 
                     if (FtpProgressDownload != null)
                     {
-                        FtpUploadCom.GettingProgressEventArgs _ee = new FtpUploadCom.GettingProgressEventArgs();
-                        _ee.ActualPercentage = (int)percent;
-                        _ee._fileName = filename;
-                        FtpProgressDownload(this, _ee);
+                        FtpUploadCom.GettingProgressEventArgs args = new FtpUploadCom.GettingProgressEventArgs();
+                        args.ActualPercentage = (int)percent;
+                        args._fileName = filename;
+                        FtpProgressDownload(this, args);
                     }
 
                 }

@@ -111,7 +111,7 @@ namespace Tools.Network.SFTP
 
         /// <summary>
         /// Lists the current remote folder and rebuilds itemsRemote from the lines returned. When
-        /// isCalcR is set, it also totals the sizes, reports the count and size once, then clears
+        /// isCalculateSize is set, it also totals the sizes, reports the count and size once, then clears
         /// the flag.
         /// </summary>
         private void btnRefreshServer_Click(object sender, RoutedEventArgs e)
@@ -130,9 +130,9 @@ namespace Tools.Network.SFTP
                 {
             // A new connection object is built for each listing from the current field values.
             // Changes made with Apply take effect on the next refresh.
-            FtpUploadCom frm = new FtpUploadCom("", FtpServerIP, FtpUsername, FtpPassword, FTPisSSL);
+            FtpUploadCom ftp = new FtpUploadCom("", FtpServerIP, FtpUsername, FtpPassword, FTPisSSL);
 
-                    filenames = frm.GetFilesDetailList(WithDetails);
+                    filenames = ftp.GetFilesDetailList(WithDetails);
 
                 }));
 
@@ -182,7 +182,7 @@ namespace Tools.Network.SFTP
                 // An empty first line means an empty folder. The list is cleared before parsing so
                 // stale entries never survive a successful refresh.
                 itemsRemote.Clear();
-                long dirBiteCounter = 0;
+                long dirByteCounter = 0;
                 if (string.IsNullOrWhiteSpace(filenames[0]))
                 {
                     itemsRemote.Clear();
@@ -202,9 +202,9 @@ namespace Tools.Network.SFTP
                         // <DIR>), whatever the server's padding; spaces inside the name stay.
                         string filename = path.Substring(path.IndexOf(Items[2], path.IndexOf(Items[1]) + Items[1].Length) + Items[2].Length).TrimStart();
 
-                        if (isCalcR && Items[2] != "<DIR>")
+                        if (isCalculateSize && Items[2] != "<DIR>")
                         {
-                            dirBiteCounter = dirBiteCounter + Convert.ToInt64(Items[2]);
+                            dirByteCounter = dirByteCounter + Convert.ToInt64(Items[2]);
                         }
                         
 
@@ -223,14 +223,14 @@ namespace Tools.Network.SFTP
                 // to show the changes.
                 listViewRemote.ItemsSource = itemsRemote;
 
-                if (isCalcR)
+                if (isCalculateSize)
                 {
 
                     int count = itemsRemote.Count;
 
-                    updateProgress(count.ToString() + " remote items with total size: " + dirBiteCounter.ToString() + " bytes");
+                    updateProgress(count.ToString() + " remote items with total size: " + dirByteCounter.ToString() + " bytes");
 
-                    isCalcR = false;
+                    isCalculateSize = false;
                 }
 
                 
@@ -281,7 +281,7 @@ namespace Tools.Network.SFTP
         }
 
 
-        bool isCalcR = false;
+        bool isCalculateSize = false;
 
 
         private delegate string SendFtpDelegate(string fileName);
@@ -460,21 +460,21 @@ namespace Tools.Network.SFTP
                 // The queue lists are changed on the UI thread, which also reads and changes them.
                 Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new ThreadStart(delegate
                 {
-                    ArrayList arr = new ArrayList();
+                    var matched = new List<ftpFile>();
 
                     // Items are matched by whether the returned path contains the item name. For
                     // example, "a.txt" also matches "data.txt", so several items can move at once.
                     foreach (var item in itemsQueue)
                     {
                         if (filePath.Contains(item.Name))
-                            arr.Add(item);
+                            matched.Add(item);
                     }
 
-                    foreach (var item in arr)
+                    foreach (var item in matched)
                     {
-                        itemsQueue.Remove(item as ftpFile);
-                        (item as ftpFile).DoingWhat = ftpFile.ProcedureType.Upload_Finished;
-                        itemsFinished.Add(item as ftpFile);
+                        itemsQueue.Remove(item);
+                        item.DoingWhat = ftpFile.ProcedureType.Upload_Finished;
+                        itemsFinished.Add(item);
                     }
 
                     listViewQueue.ItemsSource = itemsQueue;
@@ -512,7 +512,7 @@ namespace Tools.Network.SFTP
                   }));
         }
 
-        private void ooUpload(object sender, FtpUploadCom.SendingProgressEventArgs e)
+        private void uploadProgressChanged(object sender, FtpUploadCom.SendingProgressEventArgs e)
         {
             updateProgress(e.ActualPercentage + "% " + e.actualFileName);
 
@@ -531,7 +531,7 @@ namespace Tools.Network.SFTP
 
                 FtpUploadCom uploadCommand = new FtpUploadCom(filePath.ToString(), FtpServerIP, FtpUsername, FtpPassword, FTPisSSL);
 
-                uploadCommand.FtpProgress += ooUpload;
+                uploadCommand.FtpProgress += uploadProgressChanged;
                 SendFtpDelegate uploadDelegate = new SendFtpDelegate(uploadCommand.Upload);
 
                 // Delegate BeginInvoke works only on .NET Framework. The delegate is passed as the
@@ -603,7 +603,7 @@ namespace Tools.Network.SFTP
 
                 FtpUploadCom uploadCommand = new FtpUploadCom(file.ToString(), FtpServerIP, FtpUsername, FtpPassword, FTPisSSL);
 
-                uploadCommand.FtpProgressDownload += ooDownload;
+                uploadCommand.FtpProgressDownload += downloadProgressChanged;
                 GetFtpDelegate uploadDelegate = new GetFtpDelegate(uploadCommand.Download);
 
                 // Perform actual download on a new thread
@@ -642,19 +642,19 @@ namespace Tools.Network.SFTP
                 // The queue lists are changed on the UI thread, which also reads and changes them.
                 Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new ThreadStart(delegate
                 {
-                    ArrayList arr = new ArrayList();
+                    var matched = new List<ftpFile>();
 
                     foreach (var item in itemsQueue)
                     {
                         if (filePath.Contains(item.Name))
-                            arr.Add(item);
+                            matched.Add(item);
                     }
 
-                    foreach (var item in arr)
+                    foreach (var item in matched)
                     {
-                        itemsQueue.Remove(item as ftpFile);
-                        (item as ftpFile).DoingWhat = ftpFile.ProcedureType.Download_Finished;
-                        itemsFinished.Add(item as ftpFile);
+                        itemsQueue.Remove(item);
+                        item.DoingWhat = ftpFile.ProcedureType.Download_Finished;
+                        itemsFinished.Add(item);
                     }
 
                     listViewQueue.ItemsSource = itemsQueue;
@@ -676,7 +676,7 @@ namespace Tools.Network.SFTP
 
         }
 
-        private void ooDownload(object sender, FtpUploadCom.GettingProgressEventArgs e)
+        private void downloadProgressChanged(object sender, FtpUploadCom.GettingProgressEventArgs e)
         {
             updateProgress(e.ActualPercentage + "  " + e.actualFileName);
         }
@@ -693,9 +693,9 @@ namespace Tools.Network.SFTP
             if (string.IsNullOrWhiteSpace(dlg.txtResponse.Text))
                 return;
 
-            FtpUploadCom frm = new FtpUploadCom("", FtpServerIP, FtpUsername, FtpPassword, FTPisSSL);
+            FtpUploadCom ftp = new FtpUploadCom("", FtpServerIP, FtpUsername, FtpPassword, FTPisSSL);
 
-            frm.MakeDir(dlg.txtResponse.Text);
+            ftp.MakeDir(dlg.txtResponse.Text);
 
             btnRefreshServer_Click(null, null);
         }
@@ -741,7 +741,7 @@ namespace Tools.Network.SFTP
             updateProgress("Calculating Backup Files..\nPlease Wait");
 
             FtpServerIP = txtServerIP.Text;
-            isCalcR = true;
+            isCalculateSize = true;
             btnRefreshServer_Click(null, null);
         }
 
@@ -801,9 +801,9 @@ namespace Tools.Network.SFTP
                 if (string.IsNullOrWhiteSpace(dlg.txtResponse.Text))
                     return;
 
-                FtpUploadCom frm = new FtpUploadCom("", FtpServerIP, FtpUsername, FtpPassword, FTPisSSL);
+                FtpUploadCom ftp = new FtpUploadCom("", FtpServerIP, FtpUsername, FtpPassword, FTPisSSL);
 
-                frm.Rename(selectedText, dlg.txtResponse.Text);
+                ftp.Rename(selectedText, dlg.txtResponse.Text);
 
                 btnRefreshServer_Click(null, null);
 
@@ -844,15 +844,15 @@ namespace Tools.Network.SFTP
                         isFile = false;
                     }
 
-                    FtpUploadCom frm = new FtpUploadCom("", FtpServerIP, FtpUsername, FtpPassword, FTPisSSL);
+                    FtpUploadCom ftp = new FtpUploadCom("", FtpServerIP, FtpUsername, FtpPassword, FTPisSSL);
 
                     if (isFile)
                     {
-                        frm.DeleteFtpFile(item.Name, isFile);
+                        ftp.DeleteFtpFile(item.Name, isFile);
                     }
                     else
                     {
-                        frm.DeleteFtpFile(item.Name.Split(',')[0], isFile);
+                        ftp.DeleteFtpFile(item.Name.Split(',')[0], isFile);
                     }
 
                 }
