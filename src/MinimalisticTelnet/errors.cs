@@ -13,6 +13,6 @@ namespace MinimalisticTelnet
      public static class errors
     {
         public static List<String> errorIPs;
-        public static frmIPscanner f44;
+        public static frmIPscanner ipScanner;
     }
 }

@@ -644,11 +644,11 @@ namespace Tools.surveillance
         /// </summary>
         private void wbSample_Loaded(object sender, RoutedEventArgs e)
         {
-            var tWorker = new Thread(DoSomething);
+            var tWorker = new Thread(CloneAfterDelay);
             tWorker.Start();
         }
 
-        public void DoSomething()
+        public void CloneAfterDelay()
         {
             Thread.Sleep(2000);
             // Invoke is needed because UI elements may only be touched on the dispatcher thread.

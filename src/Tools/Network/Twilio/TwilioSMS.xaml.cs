@@ -88,14 +88,14 @@ namespace Tools.Network.Twilio
             }
             fetchPasswords(false);
             Title = "WhatsUp message with TextMeBot.com";
-            string whatsupres = WhatsUpClass.sendWhatsUp(passTextMeBot, txtWhatsUp.Text.Replace("\"",""), tbNumber.Text.Trim());
-            if (whatsupres.Contains("Success!"))
+            string whatsUpResult = WhatsUpClass.sendWhatsUp(passTextMeBot, txtWhatsUp.Text.Replace("\"",""), tbNumber.Text.Trim());
+            if (whatsUpResult.Contains("Success!"))
             {
                 runErrorStatusBar("Message Sent OK", Brushes.YellowGreen);
             }
             else
             {
-                runErrorStatusBar("Error nv8: " + whatsupres, Brushes.Red);
+                runErrorStatusBar("Error nv8: " + whatsUpResult, Brushes.Red);
             }
             checkBoxShowSID.IsChecked = false;
         }
@@ -124,10 +124,10 @@ namespace Tools.Network.Twilio
             }
         }
 
-        private void translateUNICODE(string unicond)
+        private void translateUNICODE(string escaped)
         {
-            string conv = Regex.Unescape(unicond);
-            txtWhatsUp.Text = conv;
+            string unescaped = Regex.Unescape(escaped);
+            txtWhatsUp.Text = unescaped;
         }
 
         private void RadioButton_Checked(object sender, RoutedEventArgs e)

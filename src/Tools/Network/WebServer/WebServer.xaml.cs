@@ -57,7 +57,7 @@ namespace Tools.Network.WebServer
            "    <a href = \"shutdown\">Shutdown</a>&nbsp;&nbsp;<a href = \"test\">Test</a>" +
            "  </body>" +
            "</html>";
-        private Thread listenThread1;
+        private Thread listenThread;
         private static Boolean runServer = true;
 
         // The address to listen on and to link to: webServerUrl in UserConfig, this machine by default.
@@ -84,8 +84,8 @@ namespace Tools.Network.WebServer
                 write2rtb("Listening for connections on: " + url + "\r" + "-------------------------------------------------------");
 
                 // start new thread to run the code needed for the web server
-                listenThread1 = new Thread(new ParameterizedThreadStart(startlistener)) { IsBackground = true };
-                listenThread1.Start();
+                listenThread = new Thread(new ParameterizedThreadStart(startlistener)) { IsBackground = true };
+                listenThread.Start();
 
             }
             catch (Exception ex)
@@ -145,23 +145,23 @@ namespace Tools.Network.WebServer
 
                 if (!runServer) { disabledStr = "disabled"; } else { disabledStr = ""; }
 
-                var data_text = Encoding.UTF8.GetBytes(String.Format(pageDataGeneral, pageViews, disabledStr));
+                var page = Encoding.UTF8.GetBytes(String.Format(pageDataGeneral, pageViews, disabledStr));
 
                 if (req.HttpMethod == "POST" && req.Url.AbsolutePath == "/shutdown")
                 {
                     write2rtb("-------------- Shutdown Requested !! --------------");
                     runServer = false;
-                    data_text = Encoding.UTF8.GetBytes(String.Format(pageShutdownConfirmation, pageViews, disabledStr));
+                    page = Encoding.UTF8.GetBytes(String.Format(pageShutdownConfirmation, pageViews, disabledStr));
                 }
                 if (req.HttpMethod == "GET" && req.Url.AbsolutePath == "/shutdown")
                 {
                     write2rtb("-------------- Shutdown page requested --------------");
-                    data_text = Encoding.UTF8.GetBytes(String.Format(pageShutdown, pageViews, disabledStr));
+                    page = Encoding.UTF8.GetBytes(String.Format(pageShutdown, pageViews, disabledStr));
                 }
                 if (req.HttpMethod == "GET" && req.Url.AbsolutePath == "/test")
                 {
                     write2rtb("-------------- Test page requested --------------");
-                    data_text = Encoding.UTF8.GetBytes(String.Format(pageDataTest, pageViews, disabledStr));
+                    page = Encoding.UTF8.GetBytes(String.Format(pageDataTest, pageViews, disabledStr));
                 }
 
                 if (req.Url.AbsolutePath != "/favicon.ico")
@@ -171,10 +171,10 @@ namespace Tools.Network.WebServer
 
                 res.ContentType = "text/html";
                 res.ContentEncoding = Encoding.UTF8;
-                res.ContentLength64 = data_text.LongLength;
+                res.ContentLength64 = page.LongLength;
 
                 // write out to the response stream, then close it once the page is written
-                res.OutputStream.Write(data_text, 0, data_text.Length);
+                res.OutputStream.Write(page, 0, page.Length);
                 res.Close();
             }
             catch (Exception ex)

@@ -21,7 +21,7 @@ namespace Tools.Network.ipScanner
         public frmIPscanner()
         {
             InitializeComponent();
-            errors.f44 = this;
+            errors.ipScanner = this;
             errors.errorIPs = new List<string>();
         }
 
@@ -78,8 +78,8 @@ namespace Tools.Network.ipScanner
 
         private void Window_Closed(object sender, EventArgs e)
         {
-            if (errors.f44 == this)
-                errors.f44 = null;
+            if (errors.ipScanner == this)
+                errors.ipScanner = null;
         }
     }
 }

@@ -134,7 +134,7 @@ namespace Tools.Network.network_config
             Ping ping = new Ping();
             IPAddress ipaddress;
             PingReply reply;
-            String str = "";
+            String answer = "";
             try
             {
 
@@ -145,24 +145,24 @@ namespace Tools.Network.network_config
 
                 if (reply.Status == IPStatus.Success)
                 {
-                    str = "Address: {0}" + reply.Address.ToString() +
+                    answer = "Address: {0}" + reply.Address.ToString() +
                         "RoundTrip time: " + reply.RoundtripTime +
                         "Time to live: " + reply.Options.Ttl +
                         "Don't fragment: " + reply.Options.DontFragment +
                         "Buffer size:" + reply.Buffer.Length;
-                    return str;
+                    return answer;
                 }
                 else
                 {
-                    str = str + reply.Status.ToString(); ;
-                    return str;
+                    answer = answer + reply.Status.ToString();
+                    return answer;
                 }
 
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
-                return str;
+                return answer;
             }
             finally
             {
@@ -278,16 +278,16 @@ namespace Tools.Network.network_config
         {
 
             NetworkInterface[] nics = NetworkInterface.GetAllNetworkInterfaces();
-            string str = "";
+            string addresses = "";
             foreach (NetworkInterface ni in nics)
             {
                 if (ni.NetworkInterfaceType != NetworkInterfaceType.Loopback)
                 {
-                    str += ni.Description;
+                    addresses += ni.Description;
                     foreach (UnicastIPAddressInformation ip in ni.GetIPProperties().UnicastAddresses)
                     {
 
-                        str = str + ip.Address?.ToString() + " <> " +
+                        addresses = addresses + ip.Address?.ToString() + " <> " +
                                        ip.IPv4Mask?.ToString()
                                + "\n--------------------\n";
 
@@ -297,14 +297,14 @@ namespace Tools.Network.network_config
 
             // This takes the MAC address of the first interface that is up. That may be a
             // different interface from the ones listed above.
-            var subnet =
+            var macAddress =
                NetworkInterface.GetAllNetworkInterfaces()
                .Where(nic => nic.OperationalStatus == OperationalStatus.Up)
            .Select(nic => nic.GetPhysicalAddress().ToString())
            .FirstOrDefault();
 
             //Get active network cards MAC address
-            return "Subnet: " + str + "MAC Address: " + subnet;
+            return "Subnet: " + addresses + "MAC Address: " + macAddress;
 
         }
         private void btnLoadSettings_Click(object sender, RoutedEventArgs e)
@@ -411,35 +411,35 @@ namespace Tools.Network.network_config
             try
             {
 
-                string sOne = "USD";
-                string sTwo = "ILS";
-                string dolarCurse = "";
-                string euroCurse = "";
-                int lots = 1;
-                double rateInEuro = CurrencyConverter.CurrencyConverter.GetCurrencyRateInEuro(sTwo);
-                double result = CurrencyConverter.CurrencyConverter.GetExchangeRate(sOne, sTwo, lots);
+                string fromCurrency = "USD";
+                string toCurrency = "ILS";
+                string dollarMark = "";
+                string euroMark = "";
+                int amount = 1;
+                double rateInEuro = CurrencyConverter.CurrencyConverter.GetCurrencyRateInEuro(toCurrency);
+                double result = CurrencyConverter.CurrencyConverter.GetExchangeRate(fromCurrency, toCurrency, amount);
 
                 // The rates are cut, not rounded, to two decimals. For example, 3.7689 becomes
                 // 376.89, then 376, then 3.76.
-                double euroTmp = rateInEuro * 100;
-                double dolarTmp = result * 100;
+                double euroCents = rateInEuro * 100;
+                double dollarCents = result * 100;
 
-                double truncatedeEuro2 = Math.Truncate(euroTmp);
-                double truncatedeDolar = Math.Truncate(dolarTmp);
+                double truncatedEuroCents = Math.Truncate(euroCents);
+                double truncatedDollarCents = Math.Truncate(dollarCents);
 
-                double euroTrunk = truncatedeEuro2 / 100;
-                double dolarTrunk = truncatedeDolar / 100;
+                double euroRate = truncatedEuroCents / 100;
+                double dollarRate = truncatedDollarCents / 100;
 
                 // A symbol is added to a rate only when the euro is below 3.8 or the dollar is
                 // below 3.3. The symbols are kept URL-encoded; sendToNumbers decodes the text before
                 // sendWhatsUp.
-                if (euroTrunk < 3.8) { euroCurse = " <<  %F0%9F%92%AB"; }
-                if (dolarTrunk < 3.3) { dolarCurse = " <<  %F0%9F%92%A5"; }
+                if (euroRate < 3.8) { euroMark = " <<  %F0%9F%92%AB"; }
+                if (dollarRate < 3.3) { dollarMark = " <<  %F0%9F%92%A5"; }
 
 
                 CurrencyWithWeather = DateTime.Now.ToLongDateString().ToString() + Environment.NewLine
-                      + "Euro is: " + euroTrunk.ToString() + " nish" + euroCurse + Environment.NewLine
-                      + "Dollar is: " + dolarTrunk.ToString() + " nish" + dolarCurse
+                      + "Euro is: " + euroRate.ToString() + " nish" + euroMark + Environment.NewLine
+                      + "Dollar is: " + dollarRate.ToString() + " nish" + dollarMark
                       + Environment.NewLine;
 
                 // The worker thread cannot touch the text box, so the text is appended and shown
@@ -908,9 +908,9 @@ namespace Tools.Network.network_config
                 // by 1024 gives 2.5.
                 double speed = Math.Round(kb / timer.Elapsed.TotalSeconds / 1024, 2);
                 double mb = speed / 1024;
-                double dutate = timer.Elapsed.TotalSeconds;
-                lblResultSpeedTest.Content = "Download duration: " + dutate.ToString("F1") + " seconds, " +
-                    string.Format("Speed: {0}(kBbps), {1}(Mbps) calculation: {2} / {3} / 1024 = {4} kBbps", speed.ToString("F0"), mb.ToString("F1"), kb, dutate, speed);
+                double duration = timer.Elapsed.TotalSeconds;
+                lblResultSpeedTest.Content = "Download duration: " + duration.ToString("F1") + " seconds, " +
+                    string.Format("Speed: {0}(kBbps), {1}(Mbps) calculation: {2} / {3} / 1024 = {4} kBbps", speed.ToString("F0"), mb.ToString("F1"), kb, duration, speed);
             }
 
 

@@ -41,11 +41,11 @@ namespace Tools.Network.network_info
                 WpfWindow.ShowCrashReport(ex.ToString(),"Error ib8");
             }
         }
-        public object getGeoLocation( string externalIP, out object result1)
+        public object getGeoLocation( string externalIP, out object geoLocation)
         {
             // An empty string is returned when the request fails, so callers get "" rather than
             // null on error.
-            result1 = "";
+            geoLocation = "";
             try
             {
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://www.ip-api.com/json/" + externalIP);
@@ -55,16 +55,16 @@ namespace Tools.Network.network_info
                     Stream stream = response.GetResponseStream();
                     StreamReader sr = new StreamReader(stream);
                     // The raw JSON text from the lookup service is returned unparsed.
-                    result1 = sr.ReadToEnd();
+                    geoLocation = sr.ReadToEnd();
                     sr.Close();
                     stream.Close();
                 }
-                return result1;
+                return geoLocation;
             }
             catch (Exception ex)
             {
                 WpfWindow.ShowCrashReport(ex.ToString(), "Error nb8");
-                return result1;
+                return geoLocation;
             }
         }
         public void setNetSH_DHCP(string interfaceName)

@@ -203,10 +203,10 @@ namespace Tools.Network.translator
 
         private void btnSwitchlang_Click(object sender, RoutedEventArgs e)
         {
-            int store1 = fromLanguage.SelectedIndex;
-            int store2 = toLanguage.SelectedIndex;
-            fromLanguage.SelectedIndex = store2;
-            toLanguage.SelectedIndex = store1;
+            int fromIndex = fromLanguage.SelectedIndex;
+            int toIndex = toLanguage.SelectedIndex;
+            fromLanguage.SelectedIndex = toIndex;
+            toLanguage.SelectedIndex = fromIndex;
             changeBGcolorBtLanguage(fromLanguage.SelectedIndex, toLanguage.SelectedIndex);
         }
                
@@ -278,8 +278,8 @@ namespace Tools.Network.translator
                     return;
                 }
 
-                int a = loadAppletSingleTone.InsertTranslation(textBoxSource.Text, textBoxTarget.Text, fromLanguage.Text, QueryMSSql.prepareConnString());
-                if (a >=0)
+                int inserted = loadAppletSingleTone.InsertTranslation(textBoxSource.Text, textBoxTarget.Text, fromLanguage.Text, QueryMSSql.prepareConnString());
+                if (inserted >=0)
                 {
                     string toWrite = textBoxSource.Text + " = " + textBoxTarget.Text + " was appended at the SQL database in language: " + fromLanguage.Text;
                 
