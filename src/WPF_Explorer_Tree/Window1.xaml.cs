@@ -131,7 +131,7 @@ namespace WPF_Explorer_Tree
 
         }
 
-        void copyFile(string source, string des, bool isDoNothing)
+        void copyFile(string source, string destination, bool isDoNothing)
         {
             if (isDoNothing) return;
 
@@ -142,10 +142,10 @@ namespace WPF_Explorer_Tree
                 Application.Current.Dispatcher.Invoke(DispatcherPriority.Background,
                         new ThreadStart(delegate
                         {
-                            this.Title = "Pasting " + des;
+                            this.Title = "Pasting " + destination;
                         }));
 
-                FileStream fs = new FileStream(des, FileMode.Create);
+                FileStream fs = new FileStream(destination, FileMode.Create);
                 FileStream infile = new FileStream(source, FileMode.Open);
 
                 // Each read fills at most this many bytes, and one progress report is sent per
@@ -169,7 +169,7 @@ namespace WPF_Explorer_Tree
                 // The timestamp is copied only after both streams are closed, so no later write
                 // changes it.
                 DateTime dTime = File.GetLastWriteTime(source);
-                File.SetLastWriteTime(des, dTime);
+                File.SetLastWriteTime(destination, dTime);
 
                 // Cut
                 if (isCut == true)

@@ -206,10 +206,10 @@ namespace WpfTray.Tools.CopyBackup
                     {
 
                         int i = 0;
-                        foreach (var elon in element.BackupDirectories)
+                        foreach (var fromDirectory in element.BackupDirectories)
                         {
-                            GlobalFromDir.Add(elon);
-                            GlobalToDir.Add(element.BackupToDirectory + extractDirNameFromPath(elon));
+                            GlobalFromDir.Add(fromDirectory);
+                            GlobalToDir.Add(element.BackupToDirectory + extractDirNameFromPath(fromDirectory));
                             if (Directory.Exists(GlobalToDir[i]))
                             {
                                 WpfWindow.ShowCrashReport("At least one destination directory exists here:\n" + GlobalToDir[i] + "\n Please delete it first", "Error");
