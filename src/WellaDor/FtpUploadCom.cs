@@ -363,18 +363,18 @@ namespace WellaDor
                 int readCount;
                 byte[] buffer = new byte[bufferSize];
 
-                double totalReaded = 0;
+                double totalRead = 0;
                 double percent = 0;
                 readCount = ftpStream.Read(buffer, 0, bufferSize);
                 while (readCount > 0)
                 {
                     outputStream.Write(buffer, 0, readCount);
-                    totalReaded = totalReaded + readCount;
+                    totalRead = totalRead + readCount;
                     readCount = ftpStream.Read(buffer, 0, bufferSize);
 
                     // With size 10000 and 2048 bytes counted, this gives 20.48, which is reported
                     // as 20. An unknown size (0) reports 0.
-                    percent = size > 0 ? (totalReaded / size) * 100 : 0;
+                    percent = size > 0 ? (totalRead / size) * 100 : 0;
 
 
                     if (FtpProgressDownload != null)
