@@ -47,7 +47,7 @@ namespace Tools.Network.network_config
         private int min2run;
         private bool isSetup_Timer = false;
         DateTime specificTime;
-        String[] phoneBumbers;
+        String[] phoneNumbers;
         private int trySends;
         private bool isUsedGOTO;
         private static string apiKey => FileSearcher.UserConfig.Data.openWeatherMapKey;
@@ -211,9 +211,9 @@ namespace Tools.Network.network_config
             List<string> AdapterList = new List<string>();
             NetworkInterface[] networkInterfaces = NetworkInterface.GetAllNetworkInterfaces();
 
-            foreach (NetworkInterface card1 in networkInterfaces)
+            foreach (NetworkInterface card in networkInterfaces)
             {
-                AdapterList.Add(card1.Name);
+                AdapterList.Add(card.Name);
             }
             return AdapterList;
         }
@@ -605,7 +605,7 @@ namespace Tools.Network.network_config
                 string passTextMeBot = FileSearcher.UserConfig.Data.accountToken;
                 // Each entry comes from splitting the numbers box on ';'. An empty entry, such as
                 // one after a trailing ';', is skipped without a send attempt.
-                foreach (string phoneNumber in phoneBumbers)
+                foreach (string phoneNumber in phoneNumbers)
                 {
                     trySends = 0;
 
@@ -945,7 +945,7 @@ namespace Tools.Network.network_config
                 stackPanelDaily.Background = new SolidColorBrush(Colors.Red);
                 borderLblTime.Visibility = Visibility.Visible;
 
-                phoneBumbers = TBlistNumners.Text.Split(';');
+                phoneNumbers = TBlistNumners.Text.Split(';');
             }
             else
             {
