@@ -460,9 +460,7 @@ namespace WpfTray.Tools.CopyBackup
                 {
                     if (string.IsNullOrWhiteSpace(zippedFilePath))
                     {
-                        OpenFileDialog openFileDialog1 = null;
-
-                        openFileDialog1 = new Microsoft.Win32.OpenFileDialog();
+                        OpenFileDialog openFileDialog1 = new Microsoft.Win32.OpenFileDialog();
                         openFileDialog1.Filter = "Rar files|*.rar|Zip files|*.zip|All files (*.*)|*.*";
                         openFileDialog1.RestoreDirectory = true;
                         openFileDialog1.Title = "Select a file";
@@ -559,9 +557,7 @@ namespace WpfTray.Tools.CopyBackup
 
             if (string.IsNullOrWhiteSpace(fullNameWithSpaces))
             {
-                OpenFileDialog openFileDialog1 = null;
-
-                openFileDialog1 = new Microsoft.Win32.OpenFileDialog();
+                OpenFileDialog openFileDialog1 = new Microsoft.Win32.OpenFileDialog();
                 openFileDialog1.Filter = "Encrypted files|*.enf|All files (*.*)|*.*";
                 openFileDialog1.RestoreDirectory = true;
                 openFileDialog1.Title = "Select an Encrypted file";
@@ -1164,9 +1160,7 @@ namespace WpfTray.Tools.CopyBackup
         {
             try
             {
-                OpenFileDialog openFileDialog1 = null;
-
-                openFileDialog1 = new Microsoft.Win32.OpenFileDialog();
+                OpenFileDialog openFileDialog1 = new Microsoft.Win32.OpenFileDialog();
                 openFileDialog1.Filter = "Rar files|*.rar|Zip files|*.zip|All files (*.*)|*.*";
                 openFileDialog1.RestoreDirectory = true;
                 openFileDialog1.Title = "Select a file";
@@ -1262,8 +1256,7 @@ namespace WpfTray.Tools.CopyBackup
         {
             try
             {
-                OpenFileDialog openFileDialog1 = null;
-                openFileDialog1 = new Microsoft.Win32.OpenFileDialog();
+                OpenFileDialog openFileDialog1 = new Microsoft.Win32.OpenFileDialog();
                 openFileDialog1.Filter = "Rar files|*.rar|Zip files|*.zip|All files (*.*)|*.*";
                 openFileDialog1.RestoreDirectory = true;
                 openFileDialog1.Title = "Select a Zip file";
