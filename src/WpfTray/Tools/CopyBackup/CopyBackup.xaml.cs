@@ -121,7 +121,7 @@ namespace WpfTray.Tools.CopyBackup
             }));
         }
 
-        private bool checkTextBoxe(TextBox tb)
+        private bool checkTextBox(TextBox tb)
         {
             if (string.IsNullOrWhiteSpace(tb.Text))
             {
@@ -155,11 +155,11 @@ namespace WpfTray.Tools.CopyBackup
                     WpfWindow.ShowCrashReport("Please check At least one of the check boxes", "Error");
                     return;
                 }
-                if (checkBoxDeleteDirectories.IsChecked == true && checkTextBoxe(tbDelDir1) && checkTextBoxe(tbDelDir2) && checkTextBoxe(tbDelDir3) && checkTextBoxe(tbDelDir4) && checkTextBoxe(tbDelDir5))
+                if (checkBoxDeleteDirectories.IsChecked == true && checkTextBox(tbDelDir1) && checkTextBox(tbDelDir2) && checkTextBox(tbDelDir3) && checkTextBox(tbDelDir4) && checkTextBox(tbDelDir5))
                 {
                     WpfWindow.ShowCrashReport("Please fill at least one of the directory names tp delete", "Error");
                 }
-                if (checkBoxDeleteFiles.IsChecked == true && checkTextBoxe(tbDelFile1) && checkTextBoxe(tbDelFile2) && checkTextBoxe(tbDelFile3))
+                if (checkBoxDeleteFiles.IsChecked == true && checkTextBox(tbDelFile1) && checkTextBox(tbDelFile2) && checkTextBox(tbDelFile3))
                 {
                     WpfWindow.ShowCrashReport("Please fill at least one of the files to delete", "Error");
                 }
