@@ -108,7 +108,7 @@ namespace BeltaRio
                 "ORDER BY FirstName, LastName", search ?? "", "%" + search + "%");
         }
 
-        /// <summary>Adds a contact under personId (a new one when empty), or updates the one with personId.</summary>
+        /// <summary>Adds a contact under personId (frmBeltaRio gives a new one), or updates the one with personId.</summary>
         public void insertUpdateContact(bool isUpdate, string lastName, string firstName, string workPhone,
             string mobilePhone, string homePhone, string email, string address, string city, string more,
             string fax, string details2, string debt, string details, string groupName, string owner,
@@ -126,8 +126,7 @@ namespace BeltaRio
                     "personId) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11, @p12, @p13, " +
                     "@p14, @p15, @p15, @p16)",
                     lastName, firstName, workPhone, mobilePhone, homePhone, email, address, city, more, fax,
-                    details2, debt, details, groupName, owner, date,
-                    string.IsNullOrEmpty(personId) ? Guid.NewGuid().ToString("N") : personId);
+                    details2, debt, details, groupName, owner, date, personId);
         }
 
         /// <summary>

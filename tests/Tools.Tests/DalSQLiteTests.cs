@@ -37,8 +37,9 @@ namespace Tools.Tests
         public void ContactIsAddedFoundUpdatedByPersonIdAndDeleted()
         {
             var dal = new DalSQLite(dbPath, pass);
-            AddContact(dal, false, "Jones", "Ann", "555-1", "");
-            AddContact(dal, false, "Smith", "Bob", "555-2", "");
+            string annId = Guid.NewGuid().ToString("N");
+            AddContact(dal, false, "Jones", "Ann", "555-1", annId);
+            AddContact(dal, false, "Smith", "Bob", "555-2", Guid.NewGuid().ToString("N"));
 
             DataTable found = dal.refreshListContacts("Jones");
             Assert.Equal(1, found.Rows.Count);
@@ -49,7 +50,7 @@ namespace Tools.Tests
             Assert.Equal("Ann@example.org", row[4]);
             Assert.Equal("Family", row[13]);
             string personId = Convert.ToString(row[17]);
-            Assert.NotEqual("", personId);
+            Assert.Equal(annId, personId);
             Assert.Equal(2, dal.refreshListContacts("").Rows.Count);
 
             AddContact(dal, true, "Jones", "Anna", "555-9", personId);
